@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.ServiceModels
+{
+    /// <summary>
+    /// Request body for posting a message; values are fixed at construction.
+    /// </summary>
+    internal class ZenAPIPostMessageServiceModel
+    {
+        public ZenAPIPostMessageServiceModel(string from, string to, IList<IZenviaContent> contents)
+        {
+            From = from;
+            To = to;
+            Contents = contents;
+        }
+
+        public string From { get; }
+
+        public string To { get; }
+
+        public IList<IZenviaContent> Contents { get; }
+
+        /// <summary>
+        /// Shows only the route, for example "a =&gt; b", never the contents.
+        /// </summary>
+        public override string ToString() => $"{From} => {To}";
+    }
+}

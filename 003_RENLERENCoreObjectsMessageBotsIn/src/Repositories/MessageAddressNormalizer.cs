@@ -1,0 +1,39 @@
+using System;
+using System.Linq;
+
+using RENLEREN.Core.Objects.MessageBots.Models.Messages;
+
+
+
+namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
+{
+
+    /// <summary>
+    /// Turns mail addresses into one stored form, so the same address compares and stores alike
+    /// however it was typed.
+    /// </summary>
+    internal class MessageAddressNormalizer
+    {
+        public string Normalize(MessageAddress address)
+        {
+            if (address == null)
+            {
+                throw new ArgumentNullException(nameof(address));
+            }
+
+            return address.Address.Trim().ToLowerInvariant();
+        }
+
+
+        public string Normalize(MessageAddressCollection addressses)
+        {
+            if (addressses == null)
+            {
+                throw new ArgumentNullException(nameof(addressses));
+            }
+
+            return string.Join("; ", addressses.Addresses.Select(a => Normalize(a)));
+        }
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.ZenAPI.ServiceModels
+{
+    /// <summary>
+    /// Content sent to or received from the ZenAPI service, identified by its type name.
+    /// </summary>
+    internal interface IZenAPIContent
+    {
+        string Type { get; }
+    }
+}
