@@ -1,6 +1,7 @@
 using RENLEREN.Core.Objects.MessageBots.MessageProviders;
 using RENLEREN.Core.Objects.MessageBots.Models.MessageInboxes;
 using RENLEREN.Core.Objects.MessageBots.Repositories;
+using RENLEREN.Core.Objects.MessageBots.Services;
 using RENLEREN.Core.Objects.Shared.Pipelining;
 
 namespace RENLEREN.Core.Objects.MessageBots.Pipelining
@@ -11,9 +12,9 @@ namespace RENLEREN.Core.Objects.MessageBots.Pipelining
     public class InboxReceiveAllPipelineTask : PipelineTask<ObjectContext>
     {
         private readonly IObjectsUnitOfWork unitOfWork;
-        private readonly IMessageInboxReceiver receiver;
+        private readonly IMessageReceiver receiver;
 
-        public InboxReceiveAllPipelineTask(IObjectsUnitOfWork unitOfWork, IMessageInboxReceiver receiver)
+        public InboxReceiveAllPipelineTask(IObjectsUnitOfWork unitOfWork, IMessageReceiver receiver)
         {
             this.unitOfWork = unitOfWork;
             this.receiver = receiver;

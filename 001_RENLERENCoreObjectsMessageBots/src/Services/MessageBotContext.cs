@@ -57,12 +57,12 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
 
         public ObjectModels.IMessageProvider Provider => this.MessageBot.Provider;
 
-        public bool TryGetValue(string placeholder, out object value)
+        public bool TryGetValue<T>(string placeholder, out T value)
         {
             // A null placeholder is reported as not found instead of being passed to Marks.
             if (placeholder != null && this.Marks.TryGetValue(placeholder, out value))
                 return true;
-            value = default(object);
+            value = default(T);
             return false;
         }
 

@@ -27,7 +27,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Utils
         /// <remarks>
         /// Fonte: https://docs.microsoft.com/en-us/visualstudio/code-quality/ca1310-specify-stringcomparison-for-correctness
         /// </remarks>
-        public static bool MatchIgnoreCase(string source, params string[] expected)
+        public static bool MatchIgnoreCase(this string source, params string[] expected)
         {
             // With ordinal ignore-case, "abc" matches "ABC". The comparison does not depend on
             // culture.

@@ -5,6 +5,7 @@ using RENLEREN.Core.Objects.MessageBots.Application.Commands;
 using RENLEREN.Core.Objects.MessageBots.MessageProviders;
 using RENLEREN.Core.Objects.MessageBots.Models.MessageInboxes;
 using RENLEREN.Core.Objects.MessageBots.Repositories;
+using RENLEREN.Core.Objects.MessageBots.Services;
 
 namespace RENLEREN.Core.Objects.MessageBots.Application.CommandHandlers
 {
@@ -14,9 +15,9 @@ namespace RENLEREN.Core.Objects.MessageBots.Application.CommandHandlers
     public class InboxReceiveCommandHandler : ICommandHandler<InboxReceiveCommand>
     {
         private readonly IObjectsUnitOfWork unitOfWork;
-        private readonly IMessageInboxReceiver receiver;
+        private readonly IMessageReceiver receiver;
 
-        public InboxReceiveCommandHandler(IObjectsUnitOfWork unitOfWork, IMessageInboxReceiver receiver)
+        public InboxReceiveCommandHandler(IObjectsUnitOfWork unitOfWork, IMessageReceiver receiver)
         {
             this.unitOfWork = unitOfWork;
             this.receiver = receiver;

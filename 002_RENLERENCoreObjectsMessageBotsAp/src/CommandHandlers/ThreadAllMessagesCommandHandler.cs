@@ -25,7 +25,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Application.CommandHandlers
 
         public async Task Handle(ThreadAllMessagesCommand command, CancellationToken cancellationToken)
         {
-            var messages = await unitOfWork.GetRepository<IMessageRepository>().ListAsync(MessageStatusFilter.Any);
+            var messages = await unitOfWork.GetRepository<IMessageRepository>().ListAsync(MessageStatusFilter.All);
             // Thread is synchronous and takes the token for its own cancellation checks; the whole
             // set is materialised into memory first.
             threader.Thread(messages.ToArray(), cancellationToken);

@@ -45,8 +45,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.ModelBuilders
       public MessageBotRequestId RequestId { get; set; }
 
       /// <summary>
-      /// Builds with named arguments, so the order of the constructor parameters does not matter;
-      /// the ProviderType value is passed to the parameter named provideType.
+      /// Builds with named arguments, so the order of the constructor parameters does not matter.
       /// </summary>
       public Message Build()
       {
@@ -64,12 +63,12 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.ModelBuilders
             statusChangedTime: StatusChangedTime,
             sendMode: SendMode,
             error: Error,
-            provideType: ProviderType,
+            providerType: ProviderType,
             settings: Settings,
             channel: Channel,
             attachments: Attachments,
             providerId: ProviderId,
-            referencedProviderId: ReferencedProviderId,
+            providerReferencedId: ReferencedProviderId,
             requestId: RequestId,
             outboxId: OutboxId,
             inboxId: InboxId

@@ -1,4 +1,3 @@
-using RENLEREN.Core.Objects.MessageBots.Models.MessageBots;
 using RENLEREN.Core.Objects.MessageBots.Models.Schedules;
 using RENLEREN.Core.Objects.Shared;
 using System;

@@ -677,7 +677,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
                         Bcc = reader["bcc"] is string bcc ? MessageAddressCollection.Parse(bcc) : null,
                         Subject = reader.GetValue<string>("subject"),
                         Body = new MessageBody(
-                            contentType: reader.GetValue<string>("mimetype") is string mimeType ? MimeType.Parse(mimeType) : default,
+                            mimeType: reader.GetValue<string>("mimetype") is string mimeType ? MimeType.Parse(mimeType) : default,
                             value: reader.GetValue<string>("body"),
                             text: reader.GetValue<string>("bodytext")
                         ),

@@ -5,15 +5,15 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
     internal static class MessageSendModeConverter
     {
         /// <summary>
-        /// Null and any code other than 1 or 2 read as Normal.
+        /// Null and any code other than 1 or 2 read as Undefined.
         /// </summary>
         public static MessageSendMode FromInt16(short? value)
         {
             switch (value)
             {
-                case 1: return MessageSendMode.Asap;
-                case 2: return MessageSendMode.Schedule;
-                default: return MessageSendMode.Normal;
+                case 1: return MessageSendMode.Immediate;
+                case 2: return MessageSendMode.Deferred;
+                default: return MessageSendMode.Undefined;
             }
         }
 
@@ -21,9 +21,9 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
         {
             switch (value)
             {
-                case MessageSendMode.Asap: return 1;
-                case MessageSendMode.Schedule: return 2;
-                // Normal is stored as null, not as a code.
+                case MessageSendMode.Immediate: return 1;
+                case MessageSendMode.Deferred: return 2;
+                // Undefined is stored as null, not as a code.
                 default: return null;
             }
         }

@@ -5,31 +5,31 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
     internal static class MessageStatusConverter
     {
         /// <summary>
-        /// Codes 4 to 8 are unused; 0 and any unknown code read as Pending.
+        /// Codes 1, 3 and 6 to 8 are unused; 0 and any unknown code read as WaitingSend.
         /// </summary>
         public static MessageStatus FromInt16(short number)
         {
             switch (number)
             {
-                case 1: return MessageStatus.Sending;
                 case 2: return MessageStatus.Sent;
-                case 3: return MessageStatus.Deleted;
+                case 4: return MessageStatus.Delivered;
+                case 5: return MessageStatus.Read;
                 case 9: return MessageStatus.Error;
-                default: return MessageStatus.Pending;
+                default: return MessageStatus.WaitingSend;
             }
         }
 
         /// <summary>
-        /// Pending and any unlisted status are written as 0.
+        /// WaitingSend and any unlisted status are written as 0.
         /// </summary>
         public static short ToInt16(MessageStatus status)
         {
             switch (status)
             {
                 case MessageStatus.Error: return 9;
-                case MessageStatus.Deleted: return 3;
+                case MessageStatus.Read: return 5;
+                case MessageStatus.Delivered: return 4;
                 case MessageStatus.Sent: return 2;
-                case MessageStatus.Sending: return 1;
                 default: return 0;
             }
         }

@@ -12,23 +12,23 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
         {
             var array = new List<short>();
 
-            // HasFlag on a zero flag value is always true, so if Pending is 0 every filter would
-            // include it.
-            if (status.HasFlag(MessageStatusFilter.Pending))
+            // HasFlag on a zero flag value is always true, so every filter value must be a
+            // non-zero bit.
+            if (status.HasFlag(MessageStatusFilter.WaitingSend))
             {
-                array.Add(MessageStatusConverter.ToInt16(MessageStatus.Pending));
-            }
-            if (status.HasFlag(MessageStatusFilter.Sending))
-            {
-                array.Add(MessageStatusConverter.ToInt16(MessageStatus.Sending));
+                array.Add(MessageStatusConverter.ToInt16(MessageStatus.WaitingSend));
             }
             if (status.HasFlag(MessageStatusFilter.Sent))
             {
                 array.Add(MessageStatusConverter.ToInt16(MessageStatus.Sent));
             }
-            if (status.HasFlag(MessageStatusFilter.Deleted))
+            if (status.HasFlag(MessageStatusFilter.Delivered))
             {
-                array.Add(MessageStatusConverter.ToInt16(MessageStatus.Deleted));
+                array.Add(MessageStatusConverter.ToInt16(MessageStatus.Delivered));
+            }
+            if (status.HasFlag(MessageStatusFilter.Read))
+            {
+                array.Add(MessageStatusConverter.ToInt16(MessageStatus.Read));
             }
             if (status.HasFlag(MessageStatusFilter.Error))
             {

@@ -247,7 +247,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
                     {
                         threadBuilder.Messages.Add(new MessageThreadMessage(
                             messageId: messageId,
-                            entrydate: reader.GetValue<DateTime>("m_entrydate")));
+                            entryDate: reader.GetValue<DateTime>("m_entrydate")));
                     }
                 }
 
@@ -261,7 +261,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
                         threadBuilder.Participants.Add(new MessageThreadParticipant(
                             id: pariticipantId,
                             alias: reader.GetValue<string>("p_alias"),
-                            entrydate: reader.GetValue<DateTime>("p_entrydate")));
+                            entryDate: reader.GetValue<DateTime>("p_entrydate")));
                     }
                 }
             }

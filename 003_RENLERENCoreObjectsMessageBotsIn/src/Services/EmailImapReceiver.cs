@@ -95,7 +95,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
                     if (!lastUniqueId.IsValid || item.UniqueId > lastUniqueId)
                         lastUniqueId = item.UniqueId;
 
-                    message = await CreateMessagePrototypeAsync(client, item, cancellationToken);
+                    message = await CreateMessagePrototypeAsync(await client.Inbox.GetMessageAsync(item.UniqueId, cancellationToken), cancellationToken);
 
                     saveMessageHandler(message);
 
@@ -154,7 +154,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
         /// Matching ignores case and surrounding spaces; unknown names are ignored, and an empty or
         /// null list yields None.
         /// </summary>
-        private System.Security.Authentication.SslProtocols ParseSslProtocols(params string[] protocolNames)
+        internal static System.Security.Authentication.SslProtocols ParseSslProtocols(params string[] protocolNames)
         {
             var result = System.Security.Authentication.SslProtocols.None;
 
@@ -189,10 +189,8 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
         /// Downloads the full message and maps its addresses, body, references, attachments and
         /// inline parts into a prototype.
         /// </summary>
-        private async Task<MessagePrototype> CreateMessagePrototypeAsync(ImapClient client, IMessageSummary item, CancellationToken cancellationToken)
+        internal static async Task<MessagePrototype> CreateMessagePrototypeAsync(MimeMessage messageFromServer, CancellationToken cancellationToken)
         {
-            var messageFromServer = await client.Inbox.GetMessageAsync(item.UniqueId, cancellationToken);
-
             string bodyPlainText = null;
             string bodyText = null;
             var mimeType = MimeType.Parse("text/plain");
@@ -302,7 +300,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
         /// <summary>
         /// Accepts the server certificate only when the platform reports no policy errors.
         /// </summary>
-        private bool ServerCertificateValidationCallback(object sender, X509Certificate certificate, X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
+        internal static bool ServerCertificateValidationCallback(object sender, X509Certificate certificate, X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
         {
             return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
         }

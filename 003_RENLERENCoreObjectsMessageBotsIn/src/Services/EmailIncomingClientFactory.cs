@@ -4,7 +4,7 @@ using System;
 namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
 {
     /// <summary>
-    /// Creates incoming clients by protocol name; IMAP is the only protocol supported.
+    /// Creates incoming clients by protocol name: IMAP or POP.
     /// </summary>
     public class EmailIncomingClientFactory : IEmailIncomingClientFactory
     {
@@ -12,6 +12,8 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
         {
             if ("IMAP".Equals(settings.Protocol, StringComparison.OrdinalIgnoreCase))
                 return new EmailImapReceiver(settings);
+            else if ("POP".Equals(settings.Protocol, StringComparison.OrdinalIgnoreCase))
+                return new Email.EmailPopReveicer(settings);
             else
                 throw new NotImplementedException("Protocol not supported: " + settings.Protocol);
         }

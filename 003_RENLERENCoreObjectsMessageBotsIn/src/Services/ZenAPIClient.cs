@@ -15,6 +15,9 @@ using RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia;
 using RENLEREN.Core.Objects.MessageBots.Services;
 using RENLEREN.Core.Objects.Shared.Blobs;
 using RENLEREN.Core.Objects.Shared.Serialization;
+using IZenviaContent = RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.ServiceModels.IZenviaContent;
+using ZenAPILocationContent = RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.ServiceModels.ZenAPILocationContent;
+using ZenAPITemplateContent = RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.ServiceModels.ZenAPITemplateContent;
 
 namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services {
 
@@ -166,7 +169,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services {
         /// </summary>
         private StringContent CreateContent(MessageInfo messageInfo, CancellationToken cancellationToken) {
 
-            var contents = new System.Collections.Generic.List<IZenAPIContent>();
+            var contents = new System.Collections.Generic.List<IZenviaContent>();
 
             // Empty or whitespace settings fall back to default message settings.
             var providerSettings = !string.IsNullOrWhiteSpace(messageInfo.Settings) ?
@@ -234,7 +237,8 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services {
 
                 // Blob references become generated download URLs; any other URI is passed to the
                 // provider as it stands.
-                if (BlobReferenceResourceName.TryParse(attachment.FileUri, out var referenceName)) {
+                BlobReferenceResourceName referenceName = default;
+                if (BlobReferenceResourceName.TryParse(attachment.FileUri, ref referenceName)) {
                     fileUrl = blobUrlGenerator.GetDownloadUrl(new BlobReferenceId(referenceName.BlobReferenceId), referenceName.FileName);
                 }
                 else {

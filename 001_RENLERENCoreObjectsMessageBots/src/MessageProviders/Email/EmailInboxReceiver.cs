@@ -39,9 +39,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                .ListProviderIdsAsync(
                     MessageStatusFilter.All,
                     MessageDirection.OUT,
-                    providerNames: null,
-                    senderTo: inbox.Id.Value,
-                    onlyLastVersion: false);
+                    inboxId: inbox.Id.Value);
 
             // Incoming provider ids already stored for this inbox, so a message seen on an earlier
             // run is not saved twice.
@@ -49,9 +47,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                 .ListProviderIdsAsync(
                     MessageStatusFilter.All,
                     MessageDirection.IN,
-                    providerNames: null,
-                    senderTo: inbox.Id.Value,
-                    onlyLastVersion: null);
+                    inboxId: inbox.Id.Value);
 
             try
             {
@@ -124,11 +120,11 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                         bcc: proto.Bcc,
                         subject: proto.Subject,
                         body: proto.Body,
-                        date: proto.Date,
-                        providerName: inbox.ProviderType,
+                        messageDate: proto.Date,
+                        providerType: inbox.ProviderType,
                         channel: MessageChannel.Email,
                         providerId: proto.ProviderId,
-                        inboxID: inbox.Id,
+                        inboxId: inbox.Id,
                         attachments);
 
             // References are optional; null or empty lists add nothing.

@@ -193,7 +193,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
             {
                 if (!TryExtractLocation(context, message, out var lat, out var lng))
                 {
-                    new EmailProviderException(this.messageBotLocalization.MissingLocationCoordinates());
+                    throw new EmailProviderException(this.messageBotLocalization.MissingLocationCoordinates());
                 }
 
                 if (!context.TryGetValue(message.Location.Name, out string locationName))
@@ -259,11 +259,10 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                 recipient: MessageAddressCollection.Parse(to),
                 subject: subject,
                 body: new MessageBody(mimeType, body, readableText),
-                providerName: EmailProviderConstants.ProviderName,
-                providerSettings: this.serializer.Serialize(messageSettings),
+                providerType: EmailProviderConstants.ProviderName,
+                settings: this.serializer.Serialize(messageSettings),
                 channel: MessageChannel.Email,
                 sendMode: MessageSendMode.Deferred,
-                providerId: null,
                 cc: string.IsNullOrEmpty(cc) ? null : MessageAddressCollection.Parse(cc),
                 bcc: null,
                 attachments: messageAttachments);

@@ -35,11 +35,10 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                 recipient: recipient,
                 subject: subject,
                 body: MessageBody.FromText(messageText),
-                providerName: EmailProviderConstants.ProviderName,
-                providerSettings: null,
+                providerType: EmailProviderConstants.ProviderName,
+                settings: null,
                 channel: MessageChannel.Email,
                 sendMode: this.deferred ? MessageSendMode.Deferred : MessageSendMode.Immediate,
-                providerId: null,
                 cc: null,
                 bcc: null,
                 attachments: null);

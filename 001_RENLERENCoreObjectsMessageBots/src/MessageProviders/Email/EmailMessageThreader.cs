@@ -166,7 +166,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                     return rootMessageFromDB;
                 }
             }
-            else if (message.Direction == MessageDirection.Outgoing)
+            else if (message.Direction == MessageDirection.OUT)
             {
                 return message;
             }

@@ -40,7 +40,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
             // All messages of this outbox are listed, and only deferred ones are kept. Immediate
             // messages go through the single-message overload instead.
             var messages = (await repository.ListAsync(
-                MessageStatusFilter.Unknown,
+                MessageStatusFilter.WaitingSend,
                 null,
                 null,
                 null,
@@ -89,7 +89,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
             {
                 // Messages from another outbox and incoming messages are skipped silently, with no
                 // status change.
-                if (message.OutboxId.Equals(outbox.Id) && message.Direction == MessageDirection.Outgoing)
+                if (message.OutboxId.Equals(outbox.Id) && message.Direction == MessageDirection.OUT)
                 {
                     error = null; // Redefine para que uma mensagem que gerou erro, não interfira no envio da outra
 

@@ -1,5 +1,4 @@
 using RENLEREN.Core.Objects.MessageBots.Localization;
-using RENLEREN.Core.Objects.MessageBots.Localization.MessageProviders;
 using RENLEREN.Core.Objects.MessageBots.Models;
 using RENLEREN.Core.Objects.MessageBots.Models.MessageOutboxes;
 using RENLEREN.Core.Objects.MessageBots.Models.Messages;

@@ -40,7 +40,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
             Guard.Argument(outbox, nameof(outbox)).Against.Null();
 
             var repo = unitOfWork.MessageBot().MessageRepository;
-            var messages = (await repo.ListAsync(MessageStatusFilter.Open, outboxId: (string)outbox.Id))
+            var messages = (await repo.ListAsync(MessageStatusFilter.WaitingSend, outboxId: (string)outbox.Id))
                 .Where(msg => msg.SendMode is MessageSendMode.Deferred);
             if (!messages.Any())
                 return;

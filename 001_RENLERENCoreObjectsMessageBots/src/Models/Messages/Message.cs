@@ -277,7 +277,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Models.Messages
         }
 
         /// <summary>
-        /// Builds an outgoing Draft message with a new id and raises only the created event.
+        /// Builds an outgoing message waiting to be sent, with a new id, and raises only the created event.
         /// </summary>
         public static Message CreateOUT(MessageAddress sender,
             MessageAddressCollection recipient,
@@ -300,7 +300,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Models.Messages
             var message = new Message(id, now, direction: MessageDirection.OUT,
                 sender, recipient, cc, bcc,
                 subject, body,
-                status: MessageStatus.Draft, statusChangedTime: DateTime.Now, sendMode,
+                status: MessageStatus.WaitingSend, statusChangedTime: DateTime.Now, sendMode,
                 error: null,
                 providerType, settings, channel,
                 attachments?.ToList() ?? new List<MessageAttachment>(), providerId: null,

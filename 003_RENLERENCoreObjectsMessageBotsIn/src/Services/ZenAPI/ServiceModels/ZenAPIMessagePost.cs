@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.ServiceModels;
 
 namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.ZenAPI.ServiceModels {
 
@@ -7,7 +8,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.ZenAPI.Servi
     /// </summary>
     internal class ZenAPIMessagePost {
 
-        public ZenAPIMessagePost(string from, string to, IList<IZenAPIContent> contents) {
+        public ZenAPIMessagePost(string from, string to, IList<IZenviaContent> contents) {
             this.From = from;
             this.To = to;
             this.Contents = contents;
@@ -15,7 +16,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.ZenAPI.Servi
 
         public string From { get; }
         public string To { get; }
-        public IList<IZenAPIContent> Contents { get; }
+        public IList<IZenviaContent> Contents { get; }
 
         public override string ToString() {
             return $"{From} => {To}";

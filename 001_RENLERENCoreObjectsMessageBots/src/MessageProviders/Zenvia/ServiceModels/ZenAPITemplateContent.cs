@@ -1,9 +1,12 @@
 using System.Collections.Generic;
 using RENLEREN;
 
-namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.ZenAPI.ServiceModels {
+namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.ServiceModels {
 
-    public class ZenAPITemplateContent : IZenAPIContent {
+    public class ZenAPITemplateContent : IZenviaContent {
+
+        public ZenAPITemplateContent() {
+        }
 
         /// <summary>
         /// Starts with an empty field map so Fields is not null.
@@ -16,14 +19,14 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.ZenAPI.Servi
             Guard.Argument(templateId, nameof(templateId)).Against.NullOrWhiteSpace();
 
             this.TemplateId = templateId;
-            // The map is kept by reference and may be null.
-            this.Fields = fields;
+            // The map is kept by reference; a null map starts empty.
+            this.Fields = fields ?? new Dictionary<string, string>();
         }
 
         public string Type => "template";
 
-        public string TemplateId { get; }
-        public IDictionary<string, string> Fields { get; }
+        public string TemplateId { get; private set; }
+        public IDictionary<string, string> Fields { get; private set; } = new Dictionary<string, string>();
 
     }
 

@@ -1,0 +1,18 @@
+namespace RENLEREN.Extensions.Objects.DependencyInjection
+{
+    /// <summary>
+    /// Service look-ups that throw when the service is not registered.
+    /// </summary>
+    public static class ServiceProviderExtensions
+    {
+        public static T GetRequiredService<T>(this IServiceProvider serviceProvider)
+        {
+            return Microsoft.Extensions.DependencyInjection.ServiceProviderServiceExtensions.GetRequiredService<T>(serviceProvider);
+        }
+
+        public static object GetRequiredService(this IServiceProvider serviceProvider, Type serviceType)
+        {
+            return Microsoft.Extensions.DependencyInjection.ServiceProviderServiceExtensions.GetRequiredService(serviceProvider, serviceType);
+        }
+    }
+}
