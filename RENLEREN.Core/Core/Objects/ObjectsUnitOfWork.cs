@@ -1,0 +1,74 @@
+using Microsoft.Extensions.DependencyInjection;
+using RENLEREN.Core.BuildingBlocks.Domain.Events;
+using RENLEREN.Core.BuildingBlocks.Domain.Models;
+using RENLEREN.Core.BuildingBlocks.Infrastructure;
+
+namespace RENLEREN.Core.Objects
+{
+    /// <summary>
+    /// A unit of work over one connection and one open transaction a scope. Complete commits,
+    /// then hands the events of the aggregates the repositories recorded to their handlers.
+    /// </summary>
+    public sealed class ObjectsUnitOfWork : IObjectsUnitOfWork, IDisposable
+    {
+        private readonly IServiceProvider serviceProvider;
+        private readonly DbConnectionContext connectionContext;
+        private readonly List<IAggregateTracker> repositories = new List<IAggregateTracker>();
+        private System.Data.Common.DbTransaction transaction;
+
+        public ObjectsUnitOfWork(IServiceProvider serviceProvider, System.Data.Common.DbDataSource dataSource)
+        {
+            Guard.Argument(serviceProvider, nameof(serviceProvider)).Against.Null();
+
+            this.serviceProvider = serviceProvider;
+            this.connectionContext = new DbConnectionContext(dataSource);
+        }
+
+        public TRepository GetRepository<TRepository>()
+        {
+            transaction ??= connectionContext.BeginTransaction();
+
+            var repository = serviceProvider.GetRequiredService<IRepositoryFactory<TRepository>>().Create(connectionContext);
+
+            if (repository is IAggregateTracker tracker)
+                repositories.Add(tracker);
+
+            return repository;
+        }
+
+        public void Complete()
+        {
+            transaction?.Commit();
+            transaction?.Dispose();
+            transaction = null;
+
+            // Handlers may use this unit of work again, and complete it themselves.
+            var aggregates = repositories.SelectMany(r => r.TakeTrackedAggregates()).Distinct(ReferenceEqualityComparer.Instance).Cast<AggregateRoot>().ToList();
+            var events = new List<EventBase>();
+
+            foreach (AggregateRoot aggregate in aggregates)
+            {
+                events.AddRange(aggregate.PendingEvents);
+                aggregate.ClearEvents();
+            }
+
+            if (events.Count == 0)
+                return;
+
+            var dispatcher = serviceProvider.GetRequiredService<IEventDispatcher>();
+
+            foreach (var e in events)
+                dispatcher.Dispatch(e);
+
+            transaction?.Commit();
+            transaction?.Dispose();
+            transaction = null;
+        }
+
+        public void Dispose()
+        {
+            transaction?.Dispose();
+            connectionContext.Dispose();
+        }
+    }
+}

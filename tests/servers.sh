@@ -1,0 +1,13 @@
+#!/usr/bin/env bash
+# Installs (from Debian) and starts the servers the tests and tries use: PostgreSQL with the
+# module's database on 127.0.0.1:5432 (user postgres, password postgres).
+set -euo pipefail
+cd "$(dirname "$0")/.."
+
+if ! command -v pg_ctlcluster >/dev/null || [ ! -d /usr/lib/postgresql/15 ]; then
+  apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq postgresql >/dev/null
+fi
+pg_ctlcluster 15 main start 2>/dev/null || pg_ctlcluster 15 main status >/dev/null
+su postgres -c "psql -qc \"ALTER USER postgres PASSWORD 'postgres';\""
+su postgres -c "psql -tAc \"SELECT 1 FROM pg_database WHERE datname = 'messagebots'\"" | grep -q 1 \
+  || su postgres -c "psql -qc 'CREATE DATABASE messagebots;'"
