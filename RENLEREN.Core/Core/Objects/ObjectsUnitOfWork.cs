@@ -14,7 +14,6 @@ namespace RENLEREN.Core.Objects
         private readonly IServiceProvider serviceProvider;
         private readonly DbConnectionContext connectionContext;
         private readonly List<IAggregateTracker> repositories = new List<IAggregateTracker>();
-        private System.Data.Common.DbTransaction transaction;
 
         public ObjectsUnitOfWork(IServiceProvider serviceProvider, System.Data.Common.DbDataSource dataSource)
         {
@@ -26,7 +25,8 @@ namespace RENLEREN.Core.Objects
 
         public TRepository GetRepository<TRepository>()
         {
-            transaction ??= connectionContext.BeginTransaction();
+            if (!connectionContext.InTransaction)
+                connectionContext.BeginTransaction();
 
             var repository = serviceProvider.GetRequiredService<IRepositoryFactory<TRepository>>().Create(connectionContext);
 
@@ -38,9 +38,8 @@ namespace RENLEREN.Core.Objects
 
         public void Complete()
         {
-            transaction?.Commit();
-            transaction?.Dispose();
-            transaction = null;
+            // Repositories handed out before keep working after it, outside a transaction.
+            connectionContext.Commit();
 
             // Handlers may use this unit of work again, and complete it themselves.
             var aggregates = repositories.SelectMany(r => r.TakeTrackedAggregates()).Distinct(ReferenceEqualityComparer.Instance).Cast<AggregateRoot>().ToList();
@@ -60,14 +59,11 @@ namespace RENLEREN.Core.Objects
             foreach (var e in events)
                 dispatcher.Dispatch(e);
 
-            transaction?.Commit();
-            transaction?.Dispose();
-            transaction = null;
+            connectionContext.Commit();
         }
 
         public void Dispose()
         {
-            transaction?.Dispose();
             connectionContext.Dispose();
         }
     }

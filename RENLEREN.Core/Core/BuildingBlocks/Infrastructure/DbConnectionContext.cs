@@ -22,7 +22,7 @@ namespace RENLEREN.Core.BuildingBlocks.Infrastructure
         public DbCommand CreateCommand()
         {
             var command = Connection.CreateCommand();
-            command.Transaction = transaction?.Connection is null ? null : transaction;
+            command.Transaction = transaction;
             return command;
         }
 
@@ -30,6 +30,18 @@ namespace RENLEREN.Core.BuildingBlocks.Infrastructure
         {
             transaction = Connection.BeginTransaction();
             return transaction;
+        }
+
+        public bool InTransaction => transaction != null;
+
+        /// <summary>
+        /// Commits the open transaction, if any; commands then run outside a transaction.
+        /// </summary>
+        public void Commit()
+        {
+            transaction?.Commit();
+            transaction?.Dispose();
+            transaction = null;
         }
 
         private DbConnection Connection => connection ??= dataSource.OpenConnection();
