@@ -21,6 +21,8 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests
                 .AddJsonFile("appsettings.json")
                 .AddEnvironmentVariables()
                 .Build();
+            // The tests keep to a database of their own.
+            Settings["ConnectionStrings:MessageBots"] = Settings.GetConnectionString("MessageBots").Replace("Database=messagebots;", "Database=messagebots_tests;");
 
             var services = new ServiceCollection();
             BackendServices.Configure(services, Settings);
@@ -29,7 +31,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests
             Module = Services.GetRequiredService<IMessageBotModule>();
         }
 
-        public IConfiguration Settings { get; }
+        public IConfigurationRoot Settings { get; }
         public ServiceProvider Services { get; }
         public IMessageBotModule Module { get; }
 

@@ -9,5 +9,7 @@ if ! command -v pg_ctlcluster >/dev/null || [ ! -d /usr/lib/postgresql/15 ]; the
 fi
 pg_ctlcluster 15 main start 2>/dev/null || pg_ctlcluster 15 main status >/dev/null
 su postgres -c "psql -qc \"ALTER USER postgres PASSWORD 'postgres';\""
-su postgres -c "psql -tAc \"SELECT 1 FROM pg_database WHERE datname = 'messagebots'\"" | grep -q 1 \
-  || su postgres -c "psql -qc 'CREATE DATABASE messagebots;'"
+for db in messagebots messagebots_tests; do
+  su postgres -c "psql -tAc \"SELECT 1 FROM pg_database WHERE datname = '$db'\"" | grep -q 1 \
+    || su postgres -c "psql -qc 'CREATE DATABASE $db;'"
+done

@@ -66,7 +66,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Infrastructure
                 var read = fixture.Read(u =>
                 {
                     var repository = u.GetRepository<IScheduleRepository>();
-                    var schedule = new Schedule(repository.NextId(), kind.ToString(), bot, true, start, null, kind, 10, 5,
+                    var schedule = new Schedule(repository.NextId(), kind.ToString(), bot, false, start, null, kind, 10, 5,
                         new ScheduleRepeatWeekDays(), new List<ScheduleParameter> { new ScheduleParameter("City", "Lisbon") });
                     repository.Add(schedule);
                     u.Complete();
@@ -75,6 +75,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Infrastructure
 
                 Assert.Equal(kind, read.RepeatKind);
                 Assert.Equal(bot, read.MessageBotUpgradeCode);
+                Assert.False(read.Enabled);
                 Assert.Equal("Lisbon", read.FindParameter("city").Value);
             }
         }
