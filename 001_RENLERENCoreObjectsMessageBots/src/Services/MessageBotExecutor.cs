@@ -88,6 +88,8 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
             if (dataSource != null && string.IsNullOrWhiteSpace(dataSource.Sql?.Text) == false)
             {
                 var sql = dataSource.Sql.Text;
+                // A definition without settings runs with the settings' defaults.
+                var settings = messageBot.Settings ?? new MessageBotSettings();
 
                 // Placeholders in the SQL are resolved from the parameter marks before execution,
                 // so the logged script is the final text.
@@ -101,7 +103,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
                 var connection = dbConnectionContextProvider.Get(dataSource.ConnectionId);
                 // The transaction is opened only when the bot asks for it and is committed only
                 // after every row's message is built.
-                var transaction = messageBot.Settings.UseDbTransaction ? connection.BeginTransaction() : null;
+                var transaction = settings.UseDbTransaction ? connection.BeginTransaction() : null;
 
                 using (var dataSourceLogger = context.ScopedLogger.StartItem<MessageBotExecutor>("Fonte de Dados do Bot de Mensagens"))
                 {
@@ -113,7 +115,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
                         {
                             // With SingleMessage the query is capped at one row, so at most one
                             // message is produced.
-                            var maxRows = messageBot.Settings.SingleMessage ? (int?)1 : null;
+                            var maxRows = settings.SingleMessage ? (int?)1 : null;
                             // Rows are materialized first so the diagnostics and event see the
                             // full result before any message is built.
                             var records = dataProvider.SelectAll(sql, maxRows).ToList();
