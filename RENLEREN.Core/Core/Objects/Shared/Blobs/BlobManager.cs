@@ -6,7 +6,7 @@ using RENLEREN.Extensions.Data;
 namespace RENLEREN.Core.Objects.Shared.Blobs
 {
     /// <summary>
-    /// Blob store over the tables core.blobs and core.blobreferences (see blobs.sql), through the given connection context.
+    /// Blob store over the tables core.blobs and core.blobreferences (see Backend/schema.sql), through the given connection context.
     /// </summary>
     public class BlobManager : IBlobManager
     {
