@@ -79,14 +79,17 @@ namespace Backend
         /// </summary>
         private class ExecutionContextAccessor : IExecutionContextAccessor
         {
+            private readonly IConfiguration settings;
+
             public ExecutionContextAccessor(IConfiguration settings)
             {
+                this.settings = settings;
                 UserName = settings["MessageBots:UserName"];
-                DiagnosticsEnabled = settings.GetValue<bool>("MessageBots:Diagnostics");
             }
 
             public bool IsAvailable => true;
-            public bool DiagnosticsEnabled { get; }
+            // Read at each use, so that turning the setting on or off takes effect without a restart.
+            public bool DiagnosticsEnabled => settings.GetValue<bool>("MessageBots:Diagnostics");
             public long SessionId { get; } = Environment.ProcessId;
             public string UserName { get; }
         }

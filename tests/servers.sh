@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Installs (from Debian) and starts the servers the tests and tries use: PostgreSQL with the
-# module's database on 127.0.0.1:5432 (user postgres, password postgres).
+# module's database on 127.0.0.1:5432 (user postgres, password postgres); the Zenvia API
+# replacement on 127.0.0.1:5090.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 
@@ -13,3 +14,4 @@ for db in messagebots messagebots_tests; do
   su postgres -c "psql -tAc \"SELECT 1 FROM pg_database WHERE datname = '$db'\"" | grep -q 1 \
     || su postgres -c "psql -qc 'CREATE DATABASE $db;'"
 done
+bash tests/Zenvia/start.sh

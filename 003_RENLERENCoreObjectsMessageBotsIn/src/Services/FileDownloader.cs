@@ -1,15 +1,18 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
 using RENLEREN;
+using RENLEREN.Core.Objects.Shared.Web;
 
 namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services {
 
     /// <summary>
-    /// Wraps one lazily created WebClient shared by both download methods; it is created on first
+    /// Wraps one lazily created WebClient shared by the download methods; it is created on first
     /// use and released by Dispose, after which a later call creates a new one.
     /// </summary>
-    internal class FileDownloader : IDisposable {
+    internal class FileDownloader : IDisposable, IDownloader {
 
         private WebClient client;
 
@@ -32,6 +35,18 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services {
             }
 
             return client.DownloadData(address);
+        }
+
+        public async Task<byte[]> DownloadAsync(Uri uri, CancellationToken cancellationToken) {
+            Guard.Argument(uri, nameof(uri)).Against.Null();
+
+            if (client == null) {
+                client = new WebClient();
+            }
+
+            using (cancellationToken.Register(client.CancelAsync)) {
+                return await client.DownloadDataTaskAsync(uri);
+            }
         }
 
         public void Dispose() {

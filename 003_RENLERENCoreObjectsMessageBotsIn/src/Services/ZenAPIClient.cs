@@ -54,7 +54,8 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services {
             // The trailing slash is removed because each request adds its own leading slash to
             // BaseAddress.AbsoluteUri. The base URI has a path, so AbsoluteUri keeps the result
             // without a trailing slash, giving "…/v2/channels/sms/messages".
-            this.httpClient.BaseAddress = new Uri(BaseURL.TrimEnd('/'));
+            // ZENVIA_API_URL, when set, replaces the API's address ("http://host:port/v2").
+            this.httpClient.BaseAddress = new Uri((Environment.GetEnvironmentVariable("ZENVIA_API_URL") is { Length: > 0 } url ? url : BaseURL).TrimEnd('/'));
             // The token goes on every request as a default header; a null token is not rejected
             // here.
             this.httpClient.DefaultRequestHeaders.Add("X-API-TOKEN", settings.ApiToken);

@@ -34,7 +34,8 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services {
             this.httpClient = httpClientFactory.Create();
             // Same URL rule as the message client: the trailing slash is removed because the
             // request path supplies its own.
-            this.httpClient.BaseAddress = new Uri(BaseURL.TrimEnd('/'));
+            // ZENVIA_API_URL, when set, replaces the API's address.
+            this.httpClient.BaseAddress = new Uri((Environment.GetEnvironmentVariable("ZENVIA_API_URL") is { Length: > 0 } url ? url : BaseURL).TrimEnd('/'));
 
             this.httpClient.DefaultRequestHeaders.Add("X-API-TOKEN", apiToken);
             this.httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));

@@ -25,6 +25,7 @@ using RENLEREN.Core.Objects.Infrastructure.Configuration.Shared;
 using RENLEREN.Core.Objects.Shared;
 using RENLEREN.Core.Objects.Shared.Serialization;
 using RENLEREN.Core.Objects.Shared.Validations;
+using RENLEREN.Core.Objects.Shared.Web;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Configuration.Objects.MessageBots
@@ -115,6 +116,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Configuration.Objects
             new DiagnosticsModule(services);
 
             services.AddTransient<IHttpClientFactory, HttpClientFactory>();
+            services.AddTransient<IDownloader, FileDownloader>();
 
             // One RepositoryFactory type backs every repository interface, but each registration
             // is its own singleton instance.
