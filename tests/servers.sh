@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Installs (from Debian) and starts the servers the tests and tries use: PostgreSQL with the
 # module's database on 127.0.0.1:5432 (user postgres, password postgres); the Zenvia API
-# replacement on 127.0.0.1:5090.
+# replacement on 127.0.0.1:5090; the mail servers (SMTP 2525, IMAP 1143, POP3 1110 on 127.0.0.1).
 set -euo pipefail
 cd "$(dirname "$0")/.."
 
@@ -15,3 +15,4 @@ for db in messagebots messagebots_tests; do
     || su postgres -c "psql -qc 'CREATE DATABASE $db;'"
 done
 bash tests/Zenvia/start.sh
+bash tests/mail/start.sh

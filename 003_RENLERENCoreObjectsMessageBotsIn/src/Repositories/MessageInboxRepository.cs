@@ -184,9 +184,8 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
                 var providerType = reader.GetValue<string>("providertype");
                 var settings = reader.GetValue<string>("settings");
                 var lastMessageId = reader.GetValue<string>("lastmessageid");
-                // A null last run time becomes default(DateTime), that is DateTime.MinValue, so
-                // callers can't tell "never run" from that value.
-                var lastOccur = reader.IsDBNull("lastoccur") ? default(DateTime) : reader.GetValue<DateTime>("lastoccur");
+                // A null last run time stays null, so a receiver can tell "never run".
+                var lastOccur = reader.IsDBNull("lastoccur") ? (DateTime?)null : reader.GetValue<DateTime>("lastoccur");
 
                 yield return new MessageInbox(id, displayName, providerType, settings, lastMessageId, lastOccur, reader.GetValue<string>("error"));
             }

@@ -41,7 +41,8 @@ namespace RENLEREN.Core.Objects
             // Repositories handed out before keep working after it, outside a transaction.
             connectionContext.Commit();
 
-            // Handlers may use this unit of work again, and complete it themselves.
+            // Handlers may use this unit of work again, and complete it themselves; what they store
+            // without completing is committed, and its events dispatched, by the call below.
             var aggregates = repositories.SelectMany(r => r.TakeTrackedAggregates()).Distinct(ReferenceEqualityComparer.Instance).Cast<AggregateRoot>().ToList();
             var events = new List<EventBase>();
 
@@ -59,7 +60,7 @@ namespace RENLEREN.Core.Objects
             foreach (var e in events)
                 dispatcher.Dispatch(e);
 
-            connectionContext.Commit();
+            Complete();
         }
 
         public void Dispose()

@@ -104,7 +104,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                 }
 
                 // The reference name ties the blob to the provider message id and the file name.
-                var referenceName = $"MessageProviderId: {proto.ProviderId}, FileName: {attchFile.Name}";
+                var referenceName = $"MessageProviderId: {proto.ProviderId.Value}, FileName: {attchFile.Name}";
 
                 var blobRef = blobStore.CreateBlobReference(blob.Hash, attchFile.MimeType, referenceName);
 
