@@ -4,6 +4,7 @@ using Microsoft.Extensions.DependencyInjection;
 using RENLEREN.Core.Objects;
 using RENLEREN.Core.Objects.MessageBots.Application.Contracts;
 using RENLEREN.Core.Objects.MessageBots.Models.MessageOutboxes;
+using RENLEREN.Core.Objects.MessageBots.Models.Messages;
 using RENLEREN.Core.Objects.MessageBots.Repositories;
 using Xunit;
 
@@ -53,6 +54,10 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests
             using var scope = Services.CreateScope();
             return read(scope.ServiceProvider.GetRequiredService<IObjectsUnitOfWork>());
         }
+
+        public Message ReadMessage(MessageId id) => Read(u => u.GetRepository<IMessageRepository>().Get(id));
+
+        public MessageOutbox ReadOutbox(string id) => Read(u => u.GetRepository<IMessageOutboxRepository>().Get(new MessageOutboxId(id)));
 
         public void Dispose() => Services.Dispose();
     }

@@ -21,7 +21,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Application
             var result = await fixture.Module.ExecuteCommandAsync(new PostMessageCommand(outboxId, "Ann <ann@example.org>", "Hello", "Hello Ann", true));
 
             Assert.True(result.Found);
-            var message = fixture.Read(u => u.GetRepository<IMessageRepository>().Get(MessageId.Parse(result.MessageId)));
+            var message = fixture.ReadMessage(MessageId.Parse(result.MessageId));
             Assert.Equal("ann@example.org", message.Recipient.Single().Address);
             Assert.Equal("Hello", message.Subject);
             Assert.Equal("Hello Ann", message.Body.Value);

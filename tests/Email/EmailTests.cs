@@ -13,6 +13,7 @@ using RENLEREN.Core.Objects.MessageBots.Models.Messages;
 using RENLEREN.Core.Objects.MessageBots.Repositories;
 using RENLEREN.Core.Objects.Shared.Blobs;
 using RENLEREN.Core.Objects.Shared.Media;
+using RENLEREN.Extensions.Data;
 using Xunit;
 
 namespace RENLEREN.Core.Objects.MessageBots.Tests.Email
@@ -46,9 +47,9 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Email
             await fixture.Module.ExecuteCommandAsync(new OutboxDispatchCommand(outboxId));
             await fixture.Module.ExecuteCommandAsync(new OutboxDispatchAllCommand());
 
-            var sent = Read(message.Id);
+            var sent = fixture.ReadMessage(message.Id);
             Assert.Equal(MessageStatus.Sent, sent.Status);
-            Assert.Null(ReadOutbox(outboxId).Error);
+            Assert.Null(fixture.ReadOutbox(outboxId).Error);
             var delivered = await FetchAsync(sent.ProviderId.Value);
             Assert.Equal(new[] { "ann@example.org", "bob@example.org" }, delivered.To.Mailboxes.Select(m => m.Address));
             var attachment = Assert.IsAssignableFrom<MimePart>(Assert.Single(delivered.Attachments));
@@ -57,10 +58,10 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Email
             attachment.Content.DecodeTo(decoded);
             Assert.Equal(content, decoded.ToArray());
 
-            var error = Read(refused.Id);
+            var error = fixture.ReadMessage(refused.Id);
             Assert.Equal(MessageStatus.Error, error.Status);
             Assert.Contains("535", error.Error);
-            Assert.Contains("535", ReadOutbox(badOutboxId).Error);
+            Assert.Contains("535", fixture.ReadOutbox(badOutboxId).Error);
         }
 
         [Fact]
@@ -70,7 +71,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Email
 
             var result = await fixture.Module.ExecuteCommandAsync(new PostMessageCommand(outboxId, "Ann <ann@example.org>, Bob <bob@example.org>", "Now", "Sent at once", false));
 
-            var message = Read(MessageId.Parse(result.MessageId));
+            var message = fixture.ReadMessage(MessageId.Parse(result.MessageId));
             Assert.Equal(MessageStatus.Sent, message.Status);
             Assert.Equal("Now", (await FetchAsync(message.ProviderId.Value)).Subject);
             var thread = ReadThreadOf(message.Id);
@@ -190,10 +191,6 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Email
             command.ExecuteNonQuery();
         }
 
-        private Message Read(MessageId id) => fixture.Read(u => u.GetRepository<IMessageRepository>().Get(id));
-
-        private MessageOutbox ReadOutbox(string id) => fixture.Read(u => u.GetRepository<IMessageOutboxRepository>().Get(new MessageOutboxId(id)));
-
         private MessageInbox ReadInbox(string id) => fixture.Read(u => u.GetRepository<IMessageInboxRepository>().Get(new MessageInboxId(id)));
 
         private IList<Message> Received(string inboxId) => fixture.Read(u => u.GetRepository<IMessageRepository>().ListAsync(direction: MessageDirection.IN, inboxId: inboxId).GetAwaiter().GetResult());
@@ -201,11 +198,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Email
         private MessageThread ReadThreadOf(MessageId messageId)
         {
             using var command = fixture.Services.GetRequiredService<DbDataSource>().CreateCommand("SELECT threadid FROM core.messagethreads_messages WHERE messageid = @id");
-            var parameter = command.CreateParameter();
-            parameter.ParameterName = "id";
-            parameter.Value = messageId.Value;
-            command.Parameters.Add(parameter);
-            var threadId = Assert.IsType<string>(command.ExecuteScalar());
+            var threadId = Assert.IsType<string>(command.AddParameter("id", messageId.Value).ExecuteScalar());
             return fixture.Read(u => u.GetRepository<IMessageThreadRepository>().Get(new MessageThreadId(threadId)));
         }
 

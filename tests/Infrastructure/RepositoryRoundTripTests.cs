@@ -46,13 +46,13 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Infrastructure
 
             foreach (var status in setters.Keys)
             {
-                Assert.Equal(status, fixture.Read(u => u.GetRepository<IMessageRepository>().Get(ids[status])).Status);
+                Assert.Equal(status, fixture.ReadMessage(ids[status]).Status);
 
                 var filter = Enum.Parse<MessageStatusFilter>(status.ToString());
                 var listed = fixture.Read(u => u.GetRepository<IMessageRepository>().ListAsync(filter, outboxId: outboxId).Result);
                 Assert.Equal(ids[status], Assert.Single(listed).Id);
             }
-            Assert.Equal(MessageSendMode.Deferred, fixture.Read(u => u.GetRepository<IMessageRepository>().Get(ids[MessageStatus.WaitingSend])).SendMode);
+            Assert.Equal(MessageSendMode.Deferred, fixture.ReadMessage(ids[MessageStatus.WaitingSend]).SendMode);
         }
 
         [Fact]

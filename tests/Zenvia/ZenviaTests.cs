@@ -43,15 +43,15 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Zenvia
             await fixture.Module.ExecuteCommandAsync(new OutboxDispatchCommand(outboxId));
             await fixture.Module.ExecuteCommandAsync(new OutboxDispatchCommand(badOutboxId));
 
-            var sent = new[] { first, second }.Select(Read).ToList();
+            var sent = new[] { first, second }.Select(fixture.ReadMessage).ToList();
             Assert.All(sent, m => Assert.Equal(MessageStatus.Sent, m.Status));
             Assert.All(sent, m => Assert.True(Guid.TryParse(m.ProviderId?.Value, out _)));
             Assert.NotEqual(sent[0].ProviderId, sent[1].ProviderId);
-            Assert.Null(ReadOutbox(outboxId).Error);
-            var error = Read(refused);
+            Assert.Null(fixture.ReadOutbox(outboxId).Error);
+            var error = fixture.ReadMessage(refused);
             Assert.Equal(MessageStatus.Error, error.Status);
             Assert.Contains("AUTHENTICATION_ERROR", error.Error);
-            Assert.Equal(error.Error, ReadOutbox(badOutboxId).Error);
+            Assert.Equal(error.Error, fixture.ReadOutbox(badOutboxId).Error);
         }
 
         [Fact]
@@ -60,13 +60,13 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Zenvia
             var outboxId = AddOutbox(Token);
             var messageId = await PostAsync(outboxId, "5511999990001");
             await fixture.Module.ExecuteCommandAsync(new OutboxDispatchCommand(outboxId));
-            var providerId = Read(messageId).ProviderId.Value;
+            var providerId = fixture.ReadMessage(messageId).ProviderId.Value;
 
             await WebHookAsync("message_status", $"{{\"id\":\"s1\",\"type\":\"MESSAGE_STATUS\",\"channel\":\"whatsapp\",\"messageId\":\"{providerId}\",\"timestamp\":\"2024-05-02T10:00:00\",\"messageStatus\":{{\"code\":\"DELIVERED\",\"timestamp\":\"2024-05-02T10:00:00\"}}}}");
-            Assert.Equal(MessageStatus.Delivered, Read(messageId).Status);
+            Assert.Equal(MessageStatus.Delivered, fixture.ReadMessage(messageId).Status);
 
             await WebHookAsync("message_status", $"{{\"id\":\"s2\",\"type\":\"MESSAGE_STATUS\",\"channel\":\"whatsapp\",\"messageId\":\"{providerId}\",\"timestamp\":\"2024-05-02T10:05:00\",\"messageStatus\":{{\"code\":\"READ\",\"timestamp\":\"2024-05-02T10:05:00\"}}}}");
-            var read = Read(messageId);
+            var read = fixture.ReadMessage(messageId);
             Assert.Equal(MessageStatus.Read, read.Status);
             Assert.Equal(new DateTime(2024, 5, 2, 10, 5, 0), read.StatusChangedTime);
         }
@@ -127,7 +127,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Zenvia
             {
                 fixture.Settings["MessageBots:Diagnostics"] = "false";
             }
-            var providerId = Read(messageId).ProviderId.Value;
+            var providerId = fixture.ReadMessage(messageId).ProviderId.Value;
 
             using var command = fixture.Services.GetRequiredService<DbDataSource>().CreateCommand("SELECT description FROM wecdb.logentry WHERE type = 4 AND details LIKE '%' || $1 || '%'");
             var parameter = command.CreateParameter();
@@ -147,9 +147,5 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Zenvia
 
         private Task WebHookAsync(string name, string json) =>
             fixture.Module.ExecuteCommandAsync(new WebHookHandleCommand("zenvia", name, json, new Dictionary<string, string>(), new Dictionary<string, string>()));
-
-        private Message Read(MessageId id) => fixture.Read(u => u.GetRepository<IMessageRepository>().Get(id));
-
-        private MessageOutbox ReadOutbox(string id) => fixture.Read(u => u.GetRepository<IMessageOutboxRepository>().Get(new MessageOutboxId(id)));
     }
 }
