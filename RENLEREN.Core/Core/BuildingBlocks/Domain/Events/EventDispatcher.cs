@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Reflection;
 using Microsoft.Extensions.DependencyInjection;
 using RENLEREN.Core.Objects;
@@ -10,8 +11,12 @@ namespace RENLEREN.Core.BuildingBlocks.Domain.Events
     /// </summary>
     public class EventDispatcher : IEventDispatcher
     {
+        // An assembly's profilers are read once, however many dispatchers (one a scope) use them.
+        private static readonly ConcurrentDictionary<Assembly, (Type EventType, Type HandlerType)[]> handlersByAssembly
+            = new ConcurrentDictionary<Assembly, (Type, Type)[]>();
+
         private readonly IServiceProvider serviceProvider;
-        private readonly List<(Type EventType, Type HandlerType)> handlers = new List<(Type, Type)>();
+        private readonly List<(Type EventType, Type HandlerType)> handlers;
 
         public EventDispatcher(IServiceProvider serviceProvider, IEnumerable<Assembly> assemblies)
         {
@@ -19,8 +24,14 @@ namespace RENLEREN.Core.BuildingBlocks.Domain.Events
             Guard.Argument(assemblies, nameof(assemblies)).Against.Null();
 
             this.serviceProvider = serviceProvider;
+            this.handlers = assemblies.Distinct().SelectMany(a => handlersByAssembly.GetOrAdd(a, FindHandlers)).ToList();
+        }
 
-            foreach (Type profilerType in assemblies.Distinct().SelectMany(a => a.GetTypes()))
+        private static (Type, Type)[] FindHandlers(Assembly assembly)
+        {
+            var found = new List<(Type, Type)>();
+
+            foreach (Type profilerType in assembly.GetTypes())
             {
                 if (profilerType.IsAbstract || profilerType.ContainsGenericParameters || !typeof(EventProfiler).IsAssignableFrom(profilerType))
                     continue;
@@ -28,8 +39,10 @@ namespace RENLEREN.Core.BuildingBlocks.Domain.Events
                 var profiler = (EventProfiler)Activator.CreateInstance(profilerType, nonPublic: true);
 
                 foreach (Type handlerType in profiler.HandlerTypes)
-                    handlers.Add((GetEventType(handlerType), handlerType));
+                    found.Add((GetEventType(handlerType), handlerType));
             }
+
+            return found.ToArray();
         }
 
         public EventDispatcher(IServiceProvider serviceProvider, params Assembly[] assemblies)
