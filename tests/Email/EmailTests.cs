@@ -88,6 +88,8 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Email
             {
                 var viaImap = Store(Outgoing("Ann <ann@example.org>, Bob <bob@example.org>", "Report", MessageStatus.Sent, NewProviderId(), null, imapId));
                 var viaPop = Store(Outgoing("Cid <cid@example.org>", "Report", MessageStatus.Sent, NewProviderId(), null, popId));
+                // One still to be sent has no provider id yet.
+                Store(Outgoing("Dan <dan@example.org>", "Report", MessageStatus.WaitingSend, null, null, imapId));
                 var signed = System.Text.Encoding.UTF8.GetBytes("signed");
                 await ReplyAsync("Ann <ann@example.org>", viaImap.ProviderId.Value, ("signed.txt", signed));
                 await ReplyAsync("Cid <cid@example.org>", viaPop.ProviderId.Value);
@@ -106,6 +108,14 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Email
                 Assert.All(new[] { imapId, popId }.Select(ReadInbox), inbox => Assert.Null(inbox.Error));
                 Assert.All(new[] { imapId, popId }.Select(ReadInbox), inbox => Assert.NotNull(inbox.LastMessageId));
                 Assert.Equal("Authentication failed.", ReadInbox(refusedId).Error);
+
+                // A reply that comes just after a run is read by the next, however soon.
+                DeleteInboxes(popId, refusedId);
+                await fixture.Module.ExecuteCommandAsync(new InboxReceiveCommand());
+                await ReplyAsync("Bob <bob@example.org>", viaImap.ProviderId.Value);
+                await fixture.Module.ExecuteCommandAsync(new InboxReceiveCommand());
+                Assert.Equal(2, Received(imapId).Count);
+                Assert.Null(ReadInbox(imapId).Error);
             }
             finally
             {

@@ -1,8 +1,11 @@
 using RENLEREN.Core.Objects.MessageBots.Application.Commands;
+using RENLEREN.Core.Objects.MessageBots.Models.MessageBotRequests;
+using RENLEREN.Core.Objects.MessageBots.Models.MessageOutboxes;
 using RENLEREN.Core.Objects.MessageBots.Models.Messages;
 using RENLEREN.Core.Objects.MessageBots.Models.Schedules;
 using RENLEREN.Core.Objects.MessageBots.Repositories;
 using RENLEREN.Core.Objects.Shared;
+using RENLEREN.Core.Objects.Shared.Media;
 using Xunit;
 
 namespace RENLEREN.Core.Objects.MessageBots.Tests.Infrastructure
@@ -53,6 +56,42 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Infrastructure
                 Assert.Equal(ids[status], Assert.Single(listed).Id);
             }
             Assert.Equal(MessageSendMode.Deferred, fixture.ReadMessage(ids[MessageStatus.WaitingSend]).SendMode);
+        }
+
+        [Fact]
+        public void Limits_count_messages_so_each_comes_back_with_all_its_attachments()
+        {
+            var outboxId = fixture.AddOutbox("Email", SmtpSettings);
+            var recipient = MessageAddressCollection.Parse($"{Guid.NewGuid():N}@example.org");
+            var attachments = new[] { "a.txt", "b.txt" }.Select(name => new MessageAttachment(new Uri("http://127.0.0.1/" + name), new AttachmentFileName(name), MimeType.Parse("text/plain"))).ToList();
+            fixture.Read(u =>
+            {
+                for (var i = 0; i < 2; i++)
+                    u.GetRepository<IMessageRepository>().Add(new Message(new MessageId(Guid.NewGuid()), DateTime.Now, MessageDirection.OUT, MessageAddress.Parse("bot@example.org"), recipient, null, null,
+                        "Files", MessageBody.FromText("See the files."), MessageStatus.Sent, DateTime.Now, MessageSendMode.Deferred, null, "Email", null, MessageChannel.Email,
+                        attachments, new MessageProviderId(Guid.NewGuid().ToString()), null, null, new MessageOutboxId(outboxId), null));
+                u.Complete();
+                return 0;
+            });
+
+            Assert.Equal(2, fixture.Read(u => u.GetRepository<IMessageRepository>().FindLatest(recipient: recipient)).Attachments.Count);
+            Assert.Equal(2, Assert.Single(fixture.Read(u => u.GetRepository<IMessageRepository>().ListAsync(outboxId: outboxId, limit: 1).Result)).Attachments.Count);
+            Assert.Single(fixture.Read(u => u.GetRepository<IMessageRepository>().ListProviderIdsAsync(outboxId: outboxId, limit: 1).Result));
+        }
+
+        [Fact]
+        public void A_request_without_parameters_is_read_back_without_any()
+        {
+            var request = MessageBotRequest.Create(new UpgradeCode("bot-test-greeting"), "backend");
+
+            var read = fixture.Read(u =>
+            {
+                u.GetRepository<IMessageBotRequestRepository>().Add(request);
+                u.Complete();
+                return u.GetRepository<IMessageBotRequestRepository>().Get(request.Id);
+            });
+
+            Assert.Empty(read.Parameters);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
+using RENLEREN.Core.Objects.MessageBots.Contents;
 using RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.ServiceModels;
 using RENLEREN.Core.Objects.Shared.Serialization;
 using Xunit;
@@ -13,7 +14,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Infrastructure
         public WebHookJsonTests(ModuleFixture fixture) => this.fixture = fixture;
 
         [Fact]
-        public void Each_content_of_a_message_webhook_is_read_as_its_own_kind()
+        public void Each_content_of_a_message_webhook_is_read_and_written_back_as_its_own_kind()
         {
             const string json = @"{ ""id"": ""evt-1"", ""type"": ""MESSAGE"", ""channel"": ""whatsapp"", ""direction"": ""IN"",
   ""message"": { ""id"": ""msg-1"", ""from"": ""5511999990000"", ""to"": ""bot"", ""channel"": ""whatsapp"", ""direction"": ""IN"",
@@ -24,7 +25,8 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Infrastructure
       { ""type"": ""location"", ""latitude"": -23.5, ""longitude"": -46.6, ""name"": ""Office"" },
       { ""type"": ""sticker"", ""url"": ""x"" } ] } }";
 
-            var model = fixture.Services.GetRequiredService<IJsonSerializer>().Deserialize<ZenAPIWebHookMessageServiceModel>(json);
+            var serializer = fixture.Services.GetRequiredService<IJsonSerializer>();
+            var model = serializer.Deserialize<ZenAPIWebHookMessageServiceModel>(serializer.Serialize(serializer.Deserialize<ZenAPIWebHookMessageServiceModel>(json)));
 
             Assert.Equal("evt-1", model.Id);
             Assert.Equal("Ann", model.Message.Visitor.Name);
@@ -33,6 +35,20 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Infrastructure
             Assert.Equal("Ann", Assert.IsType<ZenAPITemplateContent>(contents[1]).Fields["name"]);
             Assert.Equal(-46.6, Assert.IsType<ZenAPILocationContent>(contents[2]).Longitude);
             Assert.Equal("sticker", Assert.IsType<ZenAPIUnknownContentServiceModel>(contents[3]).Type);
+        }
+
+        [Fact]
+        public void Mixed_contents_are_written_and_read_back_as_their_own_kind()
+        {
+            var serializer = fixture.Services.GetRequiredService<IJsonSerializer>();
+            var mixed = new MessageContentMixed();
+            mixed.AddContent(new MessageContentText("Hello"));
+            mixed.AddContent(new MessageContentLocation(-23.5, -46.6, "Office"));
+
+            var read = serializer.Deserialize<MessageContentMixed>(serializer.Serialize(mixed));
+
+            Assert.Equal("Hello", Assert.IsType<MessageContentText>(read.Contents[0]).Text);
+            Assert.Equal(-46.6, Assert.IsType<MessageContentLocation>(read.Contents[1]).Lng);
         }
     }
 }

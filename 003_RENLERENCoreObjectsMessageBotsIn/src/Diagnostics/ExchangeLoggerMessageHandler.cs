@@ -35,14 +35,14 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Diagnostics
             CancellationToken cancellationToken)
         {
             var content = new StringBuilder();
+            HttpResponseMessage result = null;
             try
             {
                 // The request body is read before sending, because after the call it may no longer
                 // be readable.
                 if (request.Content != null)
                 {
-                    // FormatJson parses the body as JSON, so a body that is not JSON throws here
-                    // and is logged as an error before the request is sent.
+                    // FormatJson reindents a JSON body and keeps any other body as it is.
                     string requestBody = FormatJson(await request.Content.ReadAsStringAsync());
                     content.AppendLine("/*========== Request ========== */");
                     content.AppendLine(requestBody);
@@ -50,7 +50,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Diagnostics
 
                 // A failure in the inner handler goes to the catch below with whatever request
                 // text was already collected.
-                var result = await base.SendAsync(request, cancellationToken);
+                result = await base.SendAsync(request, cancellationToken);
 
                 if (result?.Content != null)
                 {
@@ -73,17 +73,25 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Diagnostics
                 // exception is rethrown unchanged.
                 await exchangeLogger.ErrorAsync(e.Message, e + Environment.NewLine + Environment.NewLine + content,
                     UserName, SessionID);
+                result?.Dispose();
                 throw;
             }
         }
 
         /// <summary>
-        /// Reparses and reindents JSON for readability; the input must be valid JSON.
+        /// Reparses and reindents JSON for readability; text that is not JSON is returned as it is.
         /// </summary>
         private static string FormatJson(string json)
         {
-            dynamic parsedJson = JsonConvert.DeserializeObject(json);
-            return JsonConvert.SerializeObject(parsedJson, Formatting.Indented);
+            try
+            {
+                dynamic parsedJson = JsonConvert.DeserializeObject(json);
+                return JsonConvert.SerializeObject(parsedJson, Formatting.Indented);
+            }
+            catch (JsonException)
+            {
+                return json;
+            }
         }
     }
 }

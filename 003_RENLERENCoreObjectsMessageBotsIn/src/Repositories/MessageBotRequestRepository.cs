@@ -145,7 +145,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
 
         /// <summary>
         /// Groups the joined rows by request id. Only the first row of each request fills in the
-        /// header fields; every row adds one parameter.
+        /// header fields; every row with a parameter adds it.
         /// </summary>
         private IEnumerable<MessageBotRequest> Read(DbDataReader reader)
         {
@@ -167,7 +167,9 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
                     builders.Add(id, builder);
                 }
 
-                builder.Parameters.Add(new MessageBotRequestParameter(reader.GetValue<string>("p_name"), reader.GetValue<string>("p_value")));
+                // A request without parameters comes back as one row with null parameter columns.
+                if (!reader.IsDBNull("p_name"))
+                    builder.Parameters.Add(new MessageBotRequestParameter(reader.GetValue<string>("p_name"), reader.GetValue<string>("p_value")));
             }
 
             // Requests are built only after the reader has been drained, so every parameter row is

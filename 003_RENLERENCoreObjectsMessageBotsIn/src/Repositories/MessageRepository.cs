@@ -423,9 +423,13 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
 
                 cmd.CommandType = CommandType.Text;
 
-                // ARRAY_AGG folds all matching provider ids into a single scalar array.
-                cmd.CommandText = $@"SELECT ARRAY_AGG(m.providerid) FROM messages m WHERE {string.Join(" AND ", where)}"
-                    + (limit.HasValue ? $" LIMIT {limit}" : "");
+                // Messages not yet sent have no provider id.
+                where.Add("providerid IS NOT NULL");
+
+                // ARRAY_AGG folds the provider ids of the matching messages, up to the limit, into a
+                // single scalar array.
+                cmd.CommandText = $@"SELECT ARRAY_AGG(m.providerid) FROM (SELECT m.providerid FROM messages m WHERE {string.Join(" AND ", where)}"
+                    + (limit.HasValue ? $" LIMIT {limit}" : "") + ") m";
 
                 var r = await cmd.ExecuteScalarAsync();
                 // The aggregate is null when no row matched, and that case returns an empty list
@@ -616,6 +620,14 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
             int? limit = null)
 
         {
+            if (limit != null)
+            {
+                // The limit applies to the messages before they are joined with their attachment
+                // rows, so a message comes back with all its attachments. The limit is written into
+                // the SQL text as a number, not passed as a parameter.
+                where = $"m.id IN (SELECT m.id FROM messages m {(string.IsNullOrEmpty(where) ? "" : "WHERE " + where)} ORDER BY {(string.IsNullOrEmpty(orderBy) ? "m.creationtime" : orderBy)} LIMIT {limit})";
+            }
+
             var sql = new StringBuilder();
             sql.AppendLine("SELECT");
             sql.AppendLine(" m.*");
@@ -641,12 +653,6 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
                 // The leading space keeps ORDER BY apart from the preceding WHERE text, which ends
                 // in a line break anyway.
                 sql.Append(" ORDER BY ").Append(orderBy);
-            }
-
-            if (limit != null)
-            {
-                // The limit is written into the SQL text as a number, not passed as a parameter.
-                sql.AppendLine($"LIMIT {limit}");
             }
 
             return sql.ToString();

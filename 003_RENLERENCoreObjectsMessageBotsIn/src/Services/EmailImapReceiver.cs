@@ -53,9 +53,10 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
                 }
                 else if (client.Capabilities.HasFlag(ImapCapabilities.Within))
                 {
-                    // Subtracting one second narrows the window slightly; for example, a sync
-                    // 3600.4 seconds ago rounds to 3600 and searches the last 3599 seconds.
-                    var seconds = Convert.ToInt32(DateTime.Now.Subtract(lastSync.Value).TotalSeconds) - 1;
+                    // The window is rounded up and widened by one second, so mail that came just
+                    // after the last sync is found; a sync 3600.4 seconds ago searches the last
+                    // 3602 seconds, and messages already stored are left out by the filter.
+                    var seconds = (int)Math.Ceiling(DateTime.Now.Subtract(lastSync.Value).TotalSeconds) + 1;
 
                     uids = await client.Inbox.SearchAsync(SearchQuery.YoungerThan(seconds), cancellationToken);
                 }
@@ -105,7 +106,8 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
                         break;
                 }
 
-                await client.DisconnectAsync(true, cancellationToken);
+                // A cancelled run still disconnects, so the cursor of the saved messages is returned.
+                await client.DisconnectAsync(true, CancellationToken.None);
 
                 if (lastUniqueId.IsValid)
                     return $"{lastUniqueId.Validity}:{lastUniqueId.Id}";
@@ -128,14 +130,22 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
 
             client.ServerCertificateValidationCallback += ServerCertificateValidationCallback;
 
-            // Port 143 is the plain IMAP port, so it upgrades with STARTTLS when offered; any
-            // other port expects TLS from the first byte.
-            if (settings.SSL)
-                await client.ConnectAsync(settings.Server, settings.Port, settings.Port == 143 ? MailKit.Security.SecureSocketOptions.StartTlsWhenAvailable : MailKit.Security.SecureSocketOptions.SslOnConnect, cancellationToken);
-            else
-                await client.ConnectAsync(settings.Server, settings.Port, false, cancellationToken);
+            try
+            {
+                // Port 143 is the plain IMAP port, so it upgrades with STARTTLS, which the server
+                // must offer; any other port expects TLS from the first byte.
+                if (settings.SSL)
+                    await client.ConnectAsync(settings.Server, settings.Port, settings.Port == 143 ? MailKit.Security.SecureSocketOptions.StartTls : MailKit.Security.SecureSocketOptions.SslOnConnect, cancellationToken);
+                else
+                    await client.ConnectAsync(settings.Server, settings.Port, false, cancellationToken);
 
-            await AuthenticateAsync(client, cancellationToken);
+                await AuthenticateAsync(client, cancellationToken);
+            }
+            catch
+            {
+                client.Dispose();
+                throw;
+            }
 
             return client;
         }

@@ -56,9 +56,12 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
         private async Task SendInternal(MimeMessage mimeMessage, CancellationToken cancellationToken)
         {
             // The connection is created lazily and kept, so later sends skip connecting and
-            // authenticating again.
-            if (client == null)
+            // authenticating again; one the server has closed is replaced.
+            if (client == null || !client.IsConnected)
+            {
+                client?.Dispose();
                 client = await CreateSmtpClientAsync(cancellationToken);
+            }
 
             await client.SendAsync(mimeMessage, cancellationToken);
         }
@@ -78,17 +81,26 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
                 ServerCertificateValidationCallback = ServerCeritificateCallback,
             };
 
-            if (settings.SSL)
+            try
             {
-                // Auto lets MailKit choose between implicit TLS and STARTTLS based on the port.
-                await client.ConnectAsync(uri.Host, uri.Port, MailKit.Security.SecureSocketOptions.Auto, cancellationToken);
-            }
-            else
-            {
-                await client.ConnectAsync(uri.Host, uri.Port, false, cancellationToken);
-            }
+                if (settings.SSL)
+                {
+                    // Port 465 takes TLS from the first byte; any other port upgrades with STARTTLS,
+                    // which the server must offer.
+                    await client.ConnectAsync(uri.Host, uri.Port, uri.Port == 465 ? MailKit.Security.SecureSocketOptions.SslOnConnect : MailKit.Security.SecureSocketOptions.StartTls, cancellationToken);
+                }
+                else
+                {
+                    await client.ConnectAsync(uri.Host, uri.Port, false, cancellationToken);
+                }
 
-            await AuthenticateAsync(client, cancellationToken);
+                await AuthenticateAsync(client, cancellationToken);
+            }
+            catch
+            {
+                client.Dispose();
+                throw;
+            }
 
             return client;
         }
@@ -268,10 +280,10 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
                             messageBody
                                 .AppendLine("<li>")
                                 .AppendLine($"<a href=\"{item.FileUri.AbsoluteUri}\" target=\"_blank\" title=\"Clique para abrir o arquivo.\"")
-                                .AppendLine($" download=\"{item.FileName}\"")
-                                .AppendLine($" type=\"{item.MimeType}\"")
+                                .AppendLine($" download=\"{WebUtility.HtmlEncode(item.FileName)}\"")
+                                .AppendLine($" type=\"{WebUtility.HtmlEncode(item.MimeType)}\"")
                                 .AppendLine(">")
-                                .AppendLine(item.FileName)
+                                .AppendLine(WebUtility.HtmlEncode(item.FileName))
                                 .AppendLine("</a></li>");
                         }
                         else

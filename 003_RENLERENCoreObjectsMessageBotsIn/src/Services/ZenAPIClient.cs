@@ -71,7 +71,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services {
 
             using (var content = new StringContent(jsonRequest, Encoding.UTF8, "application/json")) {
 
-                var response = await this.httpClient.PostAsync(
+                using var response = await this.httpClient.PostAsync(
                     this.httpClient.BaseAddress.AbsoluteUri + $"/channels/{this.settings.Channel.ToLower()}/messages",
                     content,
                     cancellationToken);
@@ -98,11 +98,11 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services {
                     string details = null;
                     // Example: details [{Code "A", Message "m", Path "x"}, {Code "B", Message
                     // "n"}] give "A: m (x). B: n".
-                    if (error.Details?.Count > 0) {
+                    if (error?.Details?.Count > 0) {
                         details = string.Join(". ", error.Details.Select(d => d.Code + ": " + d.Message + (string.IsNullOrEmpty(d.Path) ? null : " (" + d.Path + ")")));
                     }
 
-                    throw ZenviaProviderException.APIException(error.Code, error.Message, details);
+                    throw ZenviaProviderException.APIException(error?.Code ?? ((int)response.StatusCode).ToString(), error?.Message ?? response.ReasonPhrase ?? "", details);
 
                 }
 
@@ -125,11 +125,11 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services {
 
             Guard.Argument(messageInfo, nameof(messageInfo)).Against.Null();
 
-            // Disposing the content after the post releases its buffer; the response itself is
-            // never disposed here.
+            // Disposing the content after the post releases its buffer, and the response is
+            // disposed when the method ends.
             using (var content = CreateContent(messageInfo, cancellationToken)) {
 
-                var response = await this.httpClient.PostAsync(
+                using var response = await this.httpClient.PostAsync(
                     this.httpClient.BaseAddress.AbsoluteUri + $"/channels/{this.settings.Channel.ToLower()}/messages", 
                     content, 
                     cancellationToken);
@@ -152,11 +152,11 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services {
                     var error = serializer.Deserialize<ZenAPIError>(json);
 
                     string details = null;
-                    if (error.Details?.Count > 0) {
+                    if (error?.Details?.Count > 0) {
                         details = string.Join(". ", error.Details.Select(d => d.Code + ": " + d.Message + (string.IsNullOrEmpty(d.Path) ? null : " (" + d.Path + ")")));
                     }
 
-                    throw ZenviaProviderException.APIException(error.Code, error.Message, details);
+                    throw ZenviaProviderException.APIException(error?.Code ?? ((int)response.StatusCode).ToString(), error?.Message ?? response.ReasonPhrase ?? "", details);
 
                 }
 

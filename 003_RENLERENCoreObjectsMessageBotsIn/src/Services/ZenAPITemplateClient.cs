@@ -46,7 +46,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services {
             Guard.Argument(templateId, nameof(templateId)).Against.NullOrWhiteSpace();
 
             // The template id is appended as given, without URL escaping.
-            var response = await this.httpClient.GetAsync(
+            using var response = await this.httpClient.GetAsync(
                 this.httpClient.BaseAddress.AbsoluteUri + "/templates/" + templateId,
                 cancellationToken);
 
@@ -62,11 +62,11 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services {
                 var error = serializer.Deserialize<ZenAPIError>(json);
 
                 string details = null;
-                if (error.Details?.Count > 0) { 
+                if (error?.Details?.Count > 0) { 
                     details = string.Join(". ", error.Details.Select(d => d.Code + ": " + d.Message + (string.IsNullOrEmpty(d.Path) ? null : " (" + d.Path + ")")));
                 }
 
-                throw ZenviaProviderException.APIException(error.Code, error.Message, details);
+                throw ZenviaProviderException.APIException(error?.Code ?? ((int)response.StatusCode).ToString(), error?.Message ?? response.ReasonPhrase ?? "", details);
 
             }
 

@@ -34,9 +34,9 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.Email
             Guard.Argument(filter, nameof(filter)).Against.Null();
             Guard.Argument(saveMessageHandler, nameof(saveMessageHandler)).Against.Null();
 
-            // Port 110 is the plain POP3 port, so it upgrades with STARTTLS when offered.
+            // Port 110 is the plain POP3 port, so it upgrades with STARTTLS, which the server must offer.
             if (settings.SSL)
-                await client.ConnectAsync(settings.Server, settings.Port, settings.Port == 110 ? MailKit.Security.SecureSocketOptions.StartTlsWhenAvailable : MailKit.Security.SecureSocketOptions.SslOnConnect, cancellationToken);
+                await client.ConnectAsync(settings.Server, settings.Port, settings.Port == 110 ? MailKit.Security.SecureSocketOptions.StartTls : MailKit.Security.SecureSocketOptions.SslOnConnect, cancellationToken);
             else
                 await client.ConnectAsync(settings.Server, settings.Port, false, cancellationToken);
 

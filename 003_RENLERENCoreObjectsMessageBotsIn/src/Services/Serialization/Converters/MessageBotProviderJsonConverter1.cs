@@ -32,7 +32,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.Serializatio
             // "Type" becomes "type".
             if (serializer.ContractResolver is DefaultContractResolver contractResolver)
             {
-                jTypeName = contractResolver.NamingStrategy.GetPropertyName(jTypeName, false);
+                jTypeName = contractResolver.NamingStrategy?.GetPropertyName(jTypeName, false) ?? jTypeName;
             }
             if (!(jobj.GetValue(jTypeName) is JValue typeProperty))
             {

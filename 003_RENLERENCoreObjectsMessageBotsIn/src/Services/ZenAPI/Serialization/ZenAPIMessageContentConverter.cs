@@ -34,7 +34,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.ZenAPI.Seria
             var jTypeName = TypePropertyName;
             if (serializer.ContractResolver is DefaultContractResolver contractResolver)
             {
-                jTypeName = contractResolver.NamingStrategy.GetPropertyName(jTypeName, false);
+                jTypeName = contractResolver.NamingStrategy?.GetPropertyName(jTypeName, false) ?? jTypeName;
             }
             if (!(jobj.GetValue(jTypeName) is JValue typeProperty))
             {
@@ -67,7 +67,20 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.ZenAPI.Seria
 
         public override void WriteJson(JsonWriter writer, IZenviaContent value, JsonSerializer serializer)
         {
-            serializer.Serialize(writer, value);
+            // A serializer without this converter writes the content, so the same value does not
+            // pick it again.
+            var jsonSerializer = new JsonSerializer()
+            {
+                ContractResolver = serializer.ContractResolver,
+                NullValueHandling = serializer.NullValueHandling
+            };
+            foreach (var converter in serializer.Converters)
+            {
+                if (converter != this)
+                    jsonSerializer.Converters.Add(converter);
+            }
+
+            jsonSerializer.Serialize(writer, value);
         }
     }
 }
