@@ -1,4 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
+using RENLEREN.Core.Objects.MessageBots.MessageProviders.Email;
 using RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia;
 using RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.ServiceModels;
 using RENLEREN.Core.Objects.MessageBots.Models.Messages;
@@ -54,6 +55,30 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Bots
             var messages = fixture.Read(u => new[] { "ann", "bob" }.Select(name => u.GetRepository<IMessageRepository>().FindLatest(recipient: MessageAddressCollection.Parse($"{name}@{domain}"))).ToList());
             Assert.NotNull(messages[0]);
             Assert.Null(messages[1]);
+        }
+
+        [Fact]
+        public async Task An_html_bot_turns_its_links_into_markup_and_unreadable_coordinates_are_refused()
+        {
+            var to = Guid.NewGuid().ToString("N") + "@example.org";
+
+            await ExecuteBehindLicenceAsync("bot-test-email-links", new Dictionary<string, object> { ["To"] = to });
+
+            var message = fixture.Read(u => u.GetRepository<IMessageRepository>().FindLatest(recipient: MessageAddressCollection.Parse(to)));
+            Assert.Contains("href=\"http://example.org/docs/guide\">http://example.org/docs/guide</a><br>", message.Body.Value);
+            await Assert.ThrowsAsync<EmailProviderException>(() => ExecuteBehindLicenceAsync("bot-test-email-location-unreadable", new Dictionary<string, object>()));
+        }
+
+        [Fact]
+        public async Task A_zenvia_location_bot_on_the_channel_its_parameter_names_sends_a_native_location()
+        {
+            var phone = "5511" + Random.Shared.Next(10000000, 99999999);
+
+            await ExecuteBehindLicenceAsync("bot-test-zenvia-location", new Dictionary<string, object> { ["Channel"] = "WhatsApp", ["Phone"] = phone });
+
+            var message = fixture.Read(u => u.GetRepository<IMessageRepository>().FindLatest(providerType: "Zenvia", recipient: MessageAddressCollection.Parse(phone)));
+            Assert.Equal(MessageChannel.WhatsApp, message.Channel);
+            Assert.Contains("\"type\":\"location\"", message.Body.Value);
         }
 
         [Fact]

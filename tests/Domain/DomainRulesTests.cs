@@ -22,6 +22,12 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Domain
             Assert.Equal("Ann", recipients.First().Alias);
             Assert.NotEqual(new MessageAddress("ann@example.org", "Ann"), new MessageAddress("ann@example.org"));
             Assert.Throws<ArgumentException>(() => MessageAddress.Parse(" "));
+
+            // A space after the comma, and a comma inside an alias, as a mail header writes them.
+            var spaced = MessageAddressCollection.Parse("\"Doe, John\" <john@example.org>, bob@example.org");
+            Assert.Equal(new[] { "john@example.org", "bob@example.org" }, spaced.Select(a => a.Address));
+            Assert.Equal("Doe, John", spaced.First().Alias);
+            Assert.Equal(spaced, MessageAddressCollection.Parse(new MessageAddressCollection(new MessageAddress("john@example.org", "Doe, John"), new MessageAddress("bob@example.org")).Value));
         }
 
         [Fact]
@@ -74,20 +80,24 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Domain
         }
 
         [Fact]
-        public void Month_day_is_clamped_to_the_length_of_the_month()
+        public void Month_day_is_clamped_to_the_length_of_the_month_and_first_falls_in_the_start_month()
         {
             var last = new DateTime(2026, 1, 15, 8, 0, 0);
 
             Assert.Equal(new DateTime(2026, 2, 28, 8, 0, 0), Load(last, last, ScheduleRepeatKind.Month, 1, 31).NextOccur);
+            Assert.Equal(new DateTime(2026, 1, 20, 8, 0, 0), Load(last, null, ScheduleRepeatKind.Month, 1, 20).NextOccur);
         }
 
         [Fact]
-        public void Week_days_pick_the_first_chosen_day_after_the_coming_sunday()
+        public void Week_days_pick_the_next_chosen_day_then_skip_to_the_next_week_of_the_interval()
         {
             var wednesday = new DateTime(2026, 12, 9, 8, 0, 0);
+            var friday = new DateTime(2026, 12, 11, 8, 0, 0);
             var mondayAndFriday = new ScheduleRepeatWeekDays(false, true, false, false, false, true, false);
 
-            Assert.Equal(new DateTime(2026, 12, 14, 8, 0, 0), Load(wednesday, wednesday, ScheduleRepeatKind.Week, 1, 0, mondayAndFriday).NextOccur);
+            Assert.Equal(friday, Load(wednesday, wednesday, ScheduleRepeatKind.Week, 1, 0, mondayAndFriday).NextOccur);
+            Assert.Equal(new DateTime(2026, 12, 14, 8, 0, 0), Load(wednesday, friday, ScheduleRepeatKind.Week, 1, 0, mondayAndFriday).NextOccur);
+            Assert.Equal(new DateTime(2026, 12, 21, 8, 0, 0), Load(wednesday, friday, ScheduleRepeatKind.Week, 2, 0, mondayAndFriday).NextOccur);
         }
 
         [Fact]

@@ -48,6 +48,12 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Platform
             var error = Assert.Single(context.Results, r => r.Severity == ValidationSeverity.Error);
             Assert.Equal("MessageBot.Messages[0].Text", error.Path);
             Assert.Contains(context.Results, r => r.Severity == ValidationSeverity.Info && r.Path == "MessageBot.Parameters[0].Description");
+
+            // A Zenvia bot without messages is reported as such.
+            var empty = ValidationContext.Create(fixture.Services.GetRequiredService<IJsonSerializer<MessageBot>>().Deserialize(@"{ ""displayName"": ""Empty"",
+  ""provider"": { ""zenvia"": { ""channel"": ""SMS"", ""apiToken"": ""t"", ""sender"": ""shop"", ""recipient"": ""5511999990001"" } } }"), false);
+            fixture.Services.GetRequiredService<IValidator<MessageBot>>().Validate(empty);
+            Assert.Equal("MessageBot.Messages", Assert.Single(empty.Results, r => r.Severity == ValidationSeverity.Error).Path);
         }
 
         [Fact]

@@ -91,6 +91,11 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Zenvia
             BlobReferenceResourceName blobName = default;
             Assert.True(BlobReferenceResourceName.TryParse(attachment.FileUri, ref blobName));
             Assert.Equal(expected, scope.ServiceProvider.GetRequiredService<IBlobManager>().GetBlobByReference(new BlobReferenceId(blobName.BlobReferenceId)).Content);
+
+            // A contact card without a name.
+            var contactId = "in-" + Guid.NewGuid().ToString("N");
+            await WebHookAsync("message", $"{{\"id\":\"m2\",\"type\":\"MESSAGE\",\"channel\":\"whatsapp\",\"direction\":\"IN\",\"timestamp\":\"2024-05-02T11:01:00\",\"message\":{{\"id\":\"{contactId}\",\"from\":\"5511999990009\",\"to\":\"shop\",\"direction\":\"IN\",\"channel\":\"whatsapp\",\"timestamp\":\"2024-05-02T11:01:00\",\"contents\":[{{\"type\":\"contacts\",\"contacts\":[{{\"phones\":[{{\"phone\":\"5511999990008\"}}]}}]}}]}}}}");
+            Assert.Contains("Fone(s): 5511999990008", fixture.Read(u => u.GetRepository<IMessageRepository>().GetByProviderId("Zenvia", new MessageProviderId(contactId))).Body.Text);
         }
 
         [Fact]
@@ -122,6 +127,12 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Zenvia
             try
             {
                 await fixture.Module.ExecuteCommandAsync(new OutboxDispatchCommand(outboxId));
+
+                // Bodies that are not JSON, a form sent and a text file received, pass as they are.
+                using var http = fixture.Services.GetRequiredService<MessageBots.Infrastructure.Services.IHttpClientFactory>().Create();
+                using var form = await http.PostAsync(ApiUrl + "/channels/whatsapp/messages", new FormUrlEncodedContent(new Dictionary<string, string> { ["to"] = "5511999990001" }));
+                Assert.Equal(System.Net.HttpStatusCode.Unauthorized, form.StatusCode);
+                Assert.Contains("Receipt 2024-117", await http.GetStringAsync(ApiUrl.Substring(0, ApiUrl.LastIndexOf("/v2")) + "/files/receipt.txt"));
             }
             finally
             {

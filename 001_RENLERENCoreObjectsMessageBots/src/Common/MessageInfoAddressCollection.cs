@@ -15,8 +15,8 @@ namespace RENLEREN.Core.Objects.MessageBots.Common
         {
             var addresses = new List<MessageInfoAddress>();
             foreach (var value in emailList.Split(Separator))
-                if (!string.IsNullOrEmpty(value))
-                    addresses.Add(MessageInfoAddress.Parse(value));
+                if (!string.IsNullOrWhiteSpace(value))
+                    addresses.Add(MessageInfoAddress.Parse(value.Trim()));
 
             return new MessageInfoAddressCollection(addresses);
         }

@@ -40,7 +40,7 @@ namespace RENLEREN.Core.Objects.MessageBots.ObjectModels
 
         public MessageBotMessage? GetFirstMessage()
         {
-            return Messages.FirstOrDefault();
+            return Messages?.FirstOrDefault();
         }
 
         /// <summary>

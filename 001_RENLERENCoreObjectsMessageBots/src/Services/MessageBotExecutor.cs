@@ -133,6 +133,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
                             }
 
                             transaction?.Commit();
+                            transaction?.Dispose();
                         }
                     }
                     catch (Exception ex)
@@ -183,11 +184,12 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
 
                     throw;
                 }
+                finally
+                {
+                    // The context is released whether the message was built or not.
+                    messageBotContextFactory.Release(messageBotContext);
+                }
             }
-
-            // The context is released only on success; when the handler throws, this line is
-            // skipped.
-            messageBotContextFactory.Release(messageBotContext);
         }
 
         private void SaveRequest(Message message, string userName, UpgradeCode upgradeCode, IDictionary<string, object> parameters)

@@ -70,6 +70,13 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                     default);
             }
 
+            if (string.IsNullOrWhiteSpace(settings.Server))
+            {
+                throw new EmailProviderException(
+                    localization.OutgoingServerMustBeSpecified(),
+                    default);
+            }
+
             // A zero or negative port counts as unset.
             if (settings.Port <= 0)
             {

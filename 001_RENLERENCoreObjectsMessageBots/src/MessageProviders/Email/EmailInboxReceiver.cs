@@ -31,7 +31,6 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
         public async Task ReceiveAsync(Models.MessageInboxes.MessageInbox inbox, CancellationToken cancellationToken)
         {
             var settings = serializer.Deserialize<EmailIncomingSettings>(inbox.Settings);
-            var client = clientFactory.Create(settings);
 
             // Outgoing provider ids for this inbox across all versions; a reply is only kept if it
             // references one of these.
@@ -49,6 +48,8 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                     MessageDirection.IN,
                     inboxId: inbox.Id.Value);
 
+            // The client is created after the look-ups, so one that fails leaves none behind.
+            var client = clientFactory.Create(settings);
             try
             {
                 // The filter keeps a message only when it references a sent id and its own id is

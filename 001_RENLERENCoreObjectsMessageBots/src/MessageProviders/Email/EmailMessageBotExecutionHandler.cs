@@ -25,10 +25,11 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
     {
         /// <summary>
         /// Matches http, https and ftp URLs with one to three dotted labels before the last one, an
-        /// optional path and an optional query.
+        /// optional path and an optional query; a tag that follows, such as an inserted break, ends
+        /// the URL.
         /// </summary>
         private static readonly Regex RegexURL = new Regex(
-            @"(?<Url>(?<Protocol>https?|ftp)://(?<Domain>(([\w\-]+)\.){1,3}([\w\-]+))(?<PathAndQuery>(/[^/?\s]+)*/?(?<Query>\?[^/\s]+)?)?)",
+            @"(?<Url>(?<Protocol>https?|ftp)://(?<Domain>(([\w\-]+)\.){1,3}([\w\-]+))(?<PathAndQuery>(/[^/?\s<]+)*/?(?<Query>\?[^/\s<]+)?)?)",
             RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
         private readonly IMessageBotAttachmentGenerator messageBotAttachmentGenerator;

@@ -66,7 +66,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                 // Only digits are accepted, so "587" passes but "+587", " 587" or "587 " fail; the
                 // range is not checked here.
                 if (!Regex.IsMatch(email.Outgoing.Port, @"^\d+$"))
-                    context.State.AddError(localization.InvalidPortFormat(email.Outgoing.Port));
+                    context.State.AddError(localization.InvalidPortFormat(email.Outgoing.Port), navigator.Forward("Outgoing.Port"));
             }
 
             if (!string.IsNullOrEmpty(email.Outgoing?.EnableSsl) && !PlaceHolder.Is(email.Outgoing.EnableSsl))
@@ -80,7 +80,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                 // check.
                 foreach (var sslProtocol in email.Outgoing.SslProtocols.Split(',').Select(s => s.Trim().ToUpper()).Distinct().ToArray())
                     if (!IsValidSslProtocol(sslProtocol))
-                        context.State.AddError(localization.UnknownSslProtocol(email.Outgoing.SslProtocols), navigator.Forward("Outgoing.SslProtocols"));
+                        context.State.AddError(localization.UnknownSslProtocol(sslProtocol), navigator.Forward("Outgoing.SslProtocols"));
             }
 
             // Incoming settings are optional: when absent or when port, server and protocol are
@@ -105,7 +105,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                 else if (!PlaceHolder.Is(email.Incoming.Port))
                 {
                     if (!Regex.IsMatch(email.Incoming.Port, @"^\d+$"))
-                        context.State.AddError(localization.InvalidPortFormat(email.Incoming.Port));
+                        context.State.AddError(localization.InvalidPortFormat(email.Incoming.Port), navigator.Forward("Incoming.Port"));
                 }
 
                 if (!string.IsNullOrEmpty(email.Incoming?.EnableSsl) && !PlaceHolder.Is(email.Incoming.EnableSsl))
@@ -116,7 +116,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                 {
                     foreach (var sslProtocol in email.Incoming.SslProtocols.Split(',').Select(s => s.Trim().ToUpper()).Distinct().ToArray())
                         if (!IsValidSslProtocol(sslProtocol))
-                            context.State.AddError(localization.UnknownSslProtocol(email.Incoming.SslProtocols), navigator.Forward("Incoming.SslProtocols"));
+                            context.State.AddError(localization.UnknownSslProtocol(sslProtocol), navigator.Forward("Incoming.SslProtocols"));
                 }
             }
 

@@ -143,12 +143,12 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
             {
                 case MessageContentType.Text:
                     {
-                        contents.Add(this.CreateTextBody(context, message, provider));
+                        contents.Add(this.CreateTextBody(context, message, provider, channel));
                         break;
                     }
                 case MessageContentType.Location:
                     {
-                        contents.Add(this.CreateLocationBody(context, message, provider));
+                        contents.Add(this.CreateLocationBody(context, message, channel));
                         break;
                     }
                 case MessageContentType.Template:
@@ -211,7 +211,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
                    contentsAsString),
                "Zenvia",
                null,
-               MessageChannelConverter.Parse(provider.Channel),
+               MessageChannelConverter.Parse(channel),
                MessageSendMode.Deferred,
                null,
                null,
@@ -226,7 +226,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
             return result;
         }
 
-        private IZenviaContent CreateTextBody(MessageBotContext context, MessageBotMessage message, ZenviaProvider provider)
+        private IZenviaContent CreateTextBody(MessageBotContext context, MessageBotMessage message, ZenviaProvider provider, string channel)
         {
             // Text is evaluated against the context first, so an expression that resolves to blank
             // text still throws.
@@ -238,9 +238,9 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
 
             var zenApiTextContent = new ZenAPITextContent(text);
 
-            // SMS encoding is applied only when the provider channel is SMS, compared without
+            // SMS encoding is applied only when the resolved channel is SMS, compared without
             // regard to case.
-            if ("SMS".Equals(provider.Channel, StringComparison.OrdinalIgnoreCase))
+            if ("SMS".Equals(channel, StringComparison.OrdinalIgnoreCase))
             {
                 zenApiTextContent.ConfigureSMS(provider.SMSEncodingStrategy.ToString());
             }
@@ -248,7 +248,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
             return zenApiTextContent;
         }
 
-        private IZenviaContent CreateLocationBody(MessageBotContext context, MessageBotMessage message, ZenviaProvider provider)
+        private IZenviaContent CreateLocationBody(MessageBotContext context, MessageBotMessage message, string channel)
         {
             if (!this.TryExtractLocation(context, message, out var lat, out var lng))
             {
@@ -267,7 +267,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
 
             // Only WhatsApp gets a native location part; every other channel gets the location as
             // plain text with a map link.
-            if ("WhatsApp".Equals(provider.Channel, StringComparison.OrdinalIgnoreCase))
+            if ("WhatsApp".Equals(channel, StringComparison.OrdinalIgnoreCase))
             {
                 var zenApiLocationContent = new ZenAPILocationContent(lat, lng, name, address, null);
 

@@ -3,6 +3,7 @@ using System.Linq;
 using RENLEREN.Extensions.Objects;
 using RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.ObjectModels;
 using RENLEREN.Core.Objects.MessageBots.ObjectModels;
+using RENLEREN.Core.Objects.Shared.PlaceHolders;
 using RENLEREN.Core.Objects.Shared.Validations;
 
 namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
@@ -41,7 +42,9 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
             // guarded.
             if (String.IsNullOrWhiteSpace(zenAPI.Channel))
                 context.State.AddError(localization.ChannelMustBeSpecified(), (string)childNavigator.Forward(nameof(ZenviaProvider.Channel)));
-            else if (!validChannels.Contains(zenAPI.Channel, StringComparer.OrdinalIgnoreCase))
+            // A placeholder is accepted as is, because the channel it names is only known when the
+            // bot runs.
+            else if (!PlaceHolder.Is(zenAPI.Channel) && !validChannels.Contains(zenAPI.Channel, StringComparer.OrdinalIgnoreCase))
                 context.State.AddError(localization.InvalidChannel(zenAPI.Channel), (string)childNavigator.Forward(nameof(ZenviaProvider.Channel)));
 
             if (String.IsNullOrWhiteSpace(zenAPI.APIToken))

@@ -68,11 +68,9 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
 
                     cache.Set(templateId, zenApiTemplate, cacheExiration);
                 }
-                catch (Exception)
+                finally
                 {
                     this.clientFactory.Release(client);
-
-                    throw;
                 }
             }
 

@@ -124,6 +124,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Models.MessageThreads
         internal bool AddParticipant(MessageThreadParticipantId participantId, string alias, DateTime entryDate)
         {
             Guard.Argument(participantId, nameof(participantId)).Against.Null();
+            Guard.Argument(participantId.Value, nameof(participantId)).Against.NullOrWhiteSpace();
 
             AddOrUpdateParticipantInternal(new MessageThreadParticipant(participantId, alias, entryDate), out var added);
 

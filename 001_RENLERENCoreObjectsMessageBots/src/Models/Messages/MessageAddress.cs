@@ -15,7 +15,9 @@ namespace RENLEREN.Core.Objects.MessageBots.Models.Messages
 
             Address = address;
             Alias = alias;
-            AddressWithAlias = string.IsNullOrEmpty(Alias) ? Address : $"{Alias} <{Address}>";
+            // An alias with a comma is quoted, so that a list of addresses splits back into the same
+            // addresses.
+            AddressWithAlias = string.IsNullOrEmpty(Alias) ? Address : Alias.Contains(',') ? $"\"{Alias}\" <{Address}>" : $"{Alias} <{Address}>";
         }
 
         public string AddressWithAlias { get; }
@@ -38,7 +40,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Models.Messages
             else
             {
                 alias = null;
-                address = displayAddress;
+                address = displayAddress.Trim();
             }
 
             return new MessageAddress(address, alias);

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using RENLEREN.Core.BuildingBlocks.Domain.Models;
 
 namespace RENLEREN.Core.Objects.MessageBots.Models.Messages
@@ -46,7 +47,8 @@ namespace RENLEREN.Core.Objects.MessageBots.Models.Messages
             Guard.Argument(value, nameof(value)).Against.NullOrWhiteSpace();
 
             var addresses = new List<MessageAddress>();
-            foreach (var item in value.Split(DELIMITER))
+            // A comma inside a quoted alias does not separate addresses.
+            foreach (var item in Regex.Split(value, DELIMITER + "(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)"))
             {
                 addresses.Add(MessageAddress.Parse(item));
             }

@@ -308,35 +308,24 @@ namespace RENLEREN.Core.Objects.MessageBots.Models.Schedules
                         break;
 
                     case ScheduleRepeatKind.Week:
-                        // With week days chosen, RepeatValue is ignored: the next date is the
-                        // first chosen day after the coming Sunday, earliest weekday winning,
-                        // Sunday only as fallback.
+                        // With week days chosen, the next date is the next chosen day of the
+                        // reference's week (Sunday to Saturday); after its last chosen day, the
+                        // first chosen day of the week RepeatValue weeks on.
                         if (IsDaysOfWeekSpecified())
                         {
-                            var nextSunday = refDate;
+                            var chosenDays = RepeatDaysOfWeek.ToShortArray();
 
-                            // Always advances at least one day, so a reference on Sunday moves to
-                            // the following Sunday.
+                            // Always advances at least one day; on reaching a Sunday the weeks in
+                            // between are skipped.
+                            nextOccur = refDate;
                             do
                             {
-                                nextSunday = nextSunday.AddDays(1);
-                            }
-                            while (nextSunday.DayOfWeek != DayOfWeek.Sunday);
+                                nextOccur = nextOccur.AddDays(1);
 
-                            if (RepeatDaysOfWeek.Monday)
-                                nextOccur = nextSunday.AddDays(1);
-                            else if (RepeatDaysOfWeek.Tuesday)
-                                nextOccur = nextSunday.AddDays(2);
-                            else if (RepeatDaysOfWeek.Wednesday)
-                                nextOccur = nextSunday.AddDays(3);
-                            else if (RepeatDaysOfWeek.Thursday)
-                                nextOccur = nextSunday.AddDays(4);
-                            else if (RepeatDaysOfWeek.Friday)
-                                nextOccur = nextSunday.AddDays(5);
-                            else if (RepeatDaysOfWeek.Saturday)
-                                nextOccur = nextSunday.AddDays(6);
-                            else
-                                nextOccur = nextSunday;
+                                if (nextOccur.DayOfWeek == DayOfWeek.Sunday)
+                                    nextOccur = nextOccur.AddDays(7 * (RepeatValue - 1));
+                            }
+                            while (!chosenDays.Contains((short)((int)nextOccur.DayOfWeek + 1)));
                         }
                         else
                         {
@@ -346,8 +335,10 @@ namespace RENLEREN.Core.Objects.MessageBots.Models.Schedules
 
                     case ScheduleRepeatKind.Month:
                         // Example: RepeatDay 31, reference 15 Jan, one month gives 15 Feb; clamped
-                        // to 28 days, minus 15 days plus 28 gives 28 Feb.
-                        nextOccur = refDate.AddMonths(RepeatValue);
+                        // to 28 days, minus 15 days plus 28 gives 28 Feb. Before the first run, a
+                        // month day still to come in the start month is taken in that month.
+                        var dueInStartMonth = LastOccur == null && Math.Min(RepeatDay, DateTime.DaysInMonth(refDate.Year, refDate.Month)) > refDate.Day;
+                        nextOccur = refDate.AddMonths(dueInStartMonth ? 0 : RepeatValue);
 
                         if (RepeatDay > 0)
                         {

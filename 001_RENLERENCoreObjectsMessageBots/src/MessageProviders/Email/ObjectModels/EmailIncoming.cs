@@ -28,11 +28,11 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email.ObjectModels
         }
 
         /// <summary>
-        /// This builds an EmailOutgoing, whose Protocol defaults to "SMTP", not an EmailIncoming.
+        /// Protocol is not set here and keeps its "IMAP" default.
         /// </summary>
-        public static EmailOutgoing CreateIMAP(string server, string port, string enableSSL, string sslProtocols)
+        public static EmailIncoming CreateIMAP(string server, string port, string enableSSL, string sslProtocols)
         {
-            return new EmailOutgoing()
+            return new EmailIncoming()
             {
                 Server = server,
                 Port = port,

@@ -120,7 +120,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.WebHooks
                             {
                                 foreach (var contact in contactsContent.Contacts)
                                 {
-                                    sb.AppendLine($"Contato: {contact.Name.FormattedName}");
+                                    sb.AppendLine($"Contato: {contact?.Name?.FormattedName}");
 
                                     if (contact?.Phones?.Count > 0)
                                     {
