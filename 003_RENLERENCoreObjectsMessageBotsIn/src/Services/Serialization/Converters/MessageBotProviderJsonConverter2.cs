@@ -53,19 +53,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.Serializatio
         {
             // Copies the outer converters except this one so nested enums and text keep their
             // formats without recursing back here.
-            var jsonSerializer = new JsonSerializer()
-            {
-                ContractResolver = serializer.ContractResolver,
-                NullValueHandling = serializer.NullValueHandling
-            };
-
-            foreach (var converter in serializer.Converters)
-            {
-                if (!(converter is MessageBotProviderJsonConverter2))
-                {
-                    jsonSerializer.Converters.Add(converter);
-                }
-            }
+            var jsonSerializer = serializer.Without(this);
 
             var namingStategy = (serializer.ContractResolver as DefaultContractResolver)?.NamingStrategy;
             // The wrapper key goes through the naming strategy too, so it is camel-cased like the

@@ -77,18 +77,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.Serializatio
         {
             // A serializer without this converter writes the content, so the same value does not
             // pick it again.
-            var jsonSerializer = new JsonSerializer()
-            {
-                ContractResolver = serializer.ContractResolver,
-                NullValueHandling = serializer.NullValueHandling
-            };
-            foreach (var converter in serializer.Converters)
-            {
-                if (converter != this)
-                    jsonSerializer.Converters.Add(converter);
-            }
-
-            jsonSerializer.Serialize(writer, value);
+            serializer.Without(this).Serialize(writer, value);
         }
     }
 }

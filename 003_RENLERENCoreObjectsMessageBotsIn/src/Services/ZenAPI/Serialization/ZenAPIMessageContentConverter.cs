@@ -1,4 +1,5 @@
 using RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.ServiceModels;
+using RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.Serialization.Converters;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
@@ -69,18 +70,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.ZenAPI.Seria
         {
             // A serializer without this converter writes the content, so the same value does not
             // pick it again.
-            var jsonSerializer = new JsonSerializer()
-            {
-                ContractResolver = serializer.ContractResolver,
-                NullValueHandling = serializer.NullValueHandling
-            };
-            foreach (var converter in serializer.Converters)
-            {
-                if (converter != this)
-                    jsonSerializer.Converters.Add(converter);
-            }
-
-            jsonSerializer.Serialize(writer, value);
+            serializer.Without(this).Serialize(writer, value);
         }
     }
 }
