@@ -45,7 +45,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Application.BackgroundTasks
                     // Parameter names become dictionary keys, so two parameters with the same name
                     // throw here.
                     var parameters = schedule.Parameters.ToDictionary(p => p.Name, p => (object)p.Value);
-                    await messageBotModule.ExecuteCommandAsync(new MessageBotExecuteCommand((string)schedule.MessageBotUpgradeCode, parameters));
+                    await messageBotModule.ExecuteCommandAsync(new MessageBotExecuteCommand(schedule.MessageBotUpgradeCode, parameters));
                     // Marked executed only after the bot run returns; if the run throws, the
                     // schedule stays due and the earlier updates are not committed.
                     schedule.Executed();

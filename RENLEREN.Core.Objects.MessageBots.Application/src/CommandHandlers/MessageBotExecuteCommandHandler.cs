@@ -18,13 +18,13 @@ namespace RENLEREN.Core.Objects.MessageBots.Application.CommandHandlers
     public class MessageBotExecuteCommandHandler : ICommandHandler<MessageBotExecuteCommand>
     {
         private readonly IServiceProvider serviceProvider;
-        private readonly IPipelineContextFactory objectContextFactory;
+        private readonly IPipelineContextFactory pipelineContextFactory;
         private readonly IObjectsUnitOfWork unitOfWork;
 
-        public MessageBotExecuteCommandHandler(IServiceProvider serviceProvider, IPipelineContextFactory objectContextFactory, IObjectsUnitOfWork unitOfWork)
+        public MessageBotExecuteCommandHandler(IServiceProvider serviceProvider, IPipelineContextFactory pipelineContextFactory, IObjectsUnitOfWork unitOfWork)
         {
             this.serviceProvider = serviceProvider;
-            this.objectContextFactory = objectContextFactory;
+            this.pipelineContextFactory = pipelineContextFactory;
             this.unitOfWork = unitOfWork;
         }
         public async Task Handle(MessageBotExecuteCommand command, CancellationToken cancellationToken)
@@ -34,14 +34,13 @@ namespace RENLEREN.Core.Objects.MessageBots.Application.CommandHandlers
             Guard.Argument(command, nameof(command)).Against.Null();
             Guard.Argument(command.UpgradeCode, nameof(command.UpgradeCode)).Against.NullOrWhiteSpace();
             Guard.Argument(command.Parameters, nameof(command.Parameters)).Against.Null();
-            var upgradeCode = command.UpgradeCode;
             // The pipeline reads its inputs only from these features, so a stage that needs
             // another one must have it set here.
             var features = new FeatureCollection();
-            features.Set<IRequestFeature>(new RequestFeature(upgradeCode, command.Parameters));
+            features.Set<IRequestFeature>(new RequestFeature(command.UpgradeCode, command.Parameters));
             features.Set<ICancellationTokenFeature>(new CancellationTokenFeature(cancellationToken));
             features.Set<IServiceProviderFeature>(new ServiceProviderFeature(serviceProvider));
-            var context = objectContextFactory.Create(features);
+            var context = pipelineContextFactory.Create(features);
             // Order matters: the error handler wraps the event stage, which wraps the executor, so
             // errors raised by later stages reach the handler.
             await new PipelineBuilder(serviceProvider)

@@ -43,7 +43,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Application.CommandHandlers
             unitOfWork.GetRepository<IMessageRepository>().Add(message);
             // Commits before reading the id so the returned id refers to a stored message.
             unitOfWork.Complete();
-            return Task.FromResult(new PostMessageCommandResult((string)message.Id));
+            return Task.FromResult(new PostMessageCommandResult(message.Id));
         }
     }
 }
