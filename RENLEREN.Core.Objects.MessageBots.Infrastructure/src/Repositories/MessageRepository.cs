@@ -343,10 +343,10 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
                 cmd.CommandText = "SELECT 1 FROM messages WHERE providertype = @providertype AND providerid = @providerid";
                 cmd.AddParameter("@providertype", providerType);
                 cmd.AddParameter("@providerid", providerId.Value);
-                var d = cmd.ExecuteScalar();
+                var scalar = cmd.ExecuteScalar();
                 // ExecuteScalar yields null when no row matches, and the DBNull check covers a
                 // null value in the first column. Either case means the message does not exist.
-                return !Convert.IsDBNull(d) && d != null;
+                return !Convert.IsDBNull(scalar) && scalar != null;
             }
         }
 
@@ -431,12 +431,12 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
                 cmd.CommandText = $@"SELECT ARRAY_AGG(m.providerid) FROM (SELECT m.providerid FROM messages m WHERE {string.Join(" AND ", where)}"
                     + (limit.HasValue ? $" LIMIT {limit}" : "") + ") m";
 
-                var r = await cmd.ExecuteScalarAsync();
+                var scalar = await cmd.ExecuteScalarAsync();
                 // The aggregate is null when no row matched, and that case returns an empty list
                 // rather than null.
-                if (!Convert.IsDBNull(r) && r != null)
+                if (!Convert.IsDBNull(scalar) && scalar != null)
                 {
-                    return ((string[])r)
+                    return ((string[])scalar)
                         .Select(id => new MessageProviderId(id))
                         .ToList();
                 }
@@ -670,9 +670,9 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
             while (reader.Read())
             {
                 var id = reader.GetValue<Guid>("id");
-                if (!builders.TryGetValue(id, out MessageBuilder messageBulider))
+                if (!builders.TryGetValue(id, out MessageBuilder messageBuilder))
                 {
-                    messageBulider = new MessageBuilder
+                    messageBuilder = new MessageBuilder
                     {
                         Id = new MessageId(id),
                         CreationTime = reader.GetValue<DateTime>("creationtime"),
@@ -700,7 +700,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
                         InboxId = reader.GetValue<string>("inboxid") is string inboxId ? new MessageInboxId(inboxId) : null,
                         OutboxId = reader.GetValue<string>("outboxid") is string outboxId ? new MessageOutboxId(outboxId) : null,
                     };
-                    builders.Add(id, messageBulider);
+                    builders.Add(id, messageBuilder);
                 }
 
                 // a_fileuri is null both when a message has no attachments and for the single
@@ -708,7 +708,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
                 // attachment.
                 if (!reader.IsDBNull("a_fileuri"))
                 {
-                    messageBulider.Attachments.Add(new MessageAttachment(
+                    messageBuilder.Attachments.Add(new MessageAttachment(
                         fileUri: new Uri(reader.GetValue<string>("a_fileuri")),
                         fileName: new AttachmentFileName(reader.GetValue<string>("a_filename")),
                         mimeType: !reader.IsDBNull("a_mimetype") ? MimeType.Parse(reader.GetValue<string>("a_mimetype")) : default
@@ -716,9 +716,9 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
                 }
             }
 
-            foreach (var messageBulider in builders.Values)
+            foreach (var messageBuilder in builders.Values)
             {
-                yield return messageBulider.Build();
+                yield return messageBuilder.Build();
             }
         }
     }

@@ -159,18 +159,18 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
 
             using (DbCommand cmd = connectionContext.CreateCommand())
             {
-                var strs = new List<string>();
+                var placeholders = new List<string>();
                 // One numbered parameter per id, e.g. two ids give "id IN (@id0, @id1)". Ids that
                 // match no thread are absent from the result, so it can be shorter than the input,
                 // and its order comes from the rows rather than from the input.
                 for (int i = 0; i < messageThreadIds.Length; i++)
                 {
-                    strs.Add(string.Format("@id{0}", i));
+                    placeholders.Add(string.Format("@id{0}", i));
                     cmd.AddParameter(string.Format("@id{0}", i), messageThreadIds[i].Value);
                 }
 
                 cmd.CommandType = System.Data.CommandType.Text;
-                cmd.CommandText = GenerateSelectCommand(string.Concat("id IN (", string.Join(", ", strs), ")"));
+                cmd.CommandText = GenerateSelectCommand(string.Concat("id IN (", string.Join(", ", placeholders), ")"));
 
                 using (DbDataReader reader = cmd.ExecuteReader())
                 {
@@ -221,19 +221,19 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
         /// </summary>
         private IEnumerable<MessageThread> EnumerateThreads(DbDataReader reader)
         {
-            var lst = new Dictionary<string, MessageThreadBuilder>();
+            var builders = new Dictionary<string, MessageThreadBuilder>();
 
             while (reader.Read())
             {
                 string id = reader.GetValue<string>("id");
-                if (!lst.TryGetValue(id, out MessageThreadBuilder threadBuilder))
+                if (!builders.TryGetValue(id, out MessageThreadBuilder threadBuilder))
                 {
                     threadBuilder = new MessageThreadBuilder();
                     threadBuilder.Id = new MessageThreadId(id);
                     threadBuilder.Name = reader.GetValue<string>("name");
                     threadBuilder.LastActivity = reader.GetValue<DateTime>("lastactivity");
 
-                    lst.Add(id, threadBuilder);
+                    builders.Add(id, threadBuilder);
                 }
 
                 // A null here means the thread has no messages. Only the LEFT JOIN padding
@@ -253,20 +253,20 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
 
                 if (!reader.IsDBNull("p_participantid"))
                 {
-                    var pariticipantId = new MessageThreadParticipantId(reader.GetValue<string>("p_participantid"));
+                    var participantId = new MessageThreadParticipantId(reader.GetValue<string>("p_participantid"));
                     // Each participant repeats once per message row, so it is added only the first
                     // time it is seen.
-                    if (!threadBuilder.Participants.Any(m => m.Id.Equals(pariticipantId)))
+                    if (!threadBuilder.Participants.Any(m => m.Id.Equals(participantId)))
                     {
                         threadBuilder.Participants.Add(new MessageThreadParticipant(
-                            id: pariticipantId,
+                            id: participantId,
                             alias: reader.GetValue<string>("p_alias"),
                             entryDate: reader.GetValue<DateTime>("p_entrydate")));
                     }
                 }
             }
 
-            foreach (var threadBuilder in lst.Values)
+            foreach (var threadBuilder in builders.Values)
             {
                 yield return threadBuilder.Build();
             }
