@@ -10,33 +10,33 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
         /// </summary>
         public static short[] ToArray(MessageStatusFilter status)
         {
-            var array = new List<short>();
+            var codes = new List<short>();
 
             // HasFlag on a zero flag value is always true, so every filter value must be a
             // non-zero bit.
             if (status.HasFlag(MessageStatusFilter.WaitingSend))
             {
-                array.Add(MessageStatusConverter.ToInt16(MessageStatus.WaitingSend));
+                codes.Add(MessageStatusConverter.ToInt16(MessageStatus.WaitingSend));
             }
             if (status.HasFlag(MessageStatusFilter.Sent))
             {
-                array.Add(MessageStatusConverter.ToInt16(MessageStatus.Sent));
+                codes.Add(MessageStatusConverter.ToInt16(MessageStatus.Sent));
             }
             if (status.HasFlag(MessageStatusFilter.Delivered))
             {
-                array.Add(MessageStatusConverter.ToInt16(MessageStatus.Delivered));
+                codes.Add(MessageStatusConverter.ToInt16(MessageStatus.Delivered));
             }
             if (status.HasFlag(MessageStatusFilter.Read))
             {
-                array.Add(MessageStatusConverter.ToInt16(MessageStatus.Read));
+                codes.Add(MessageStatusConverter.ToInt16(MessageStatus.Read));
             }
             if (status.HasFlag(MessageStatusFilter.Error))
             {
-                array.Add(MessageStatusConverter.ToInt16(MessageStatus.Error));
+                codes.Add(MessageStatusConverter.ToInt16(MessageStatus.Error));
             }
 
             // An empty filter gives an empty array.
-            return array.ToArray();
+            return codes.ToArray();
         }
     }
 }

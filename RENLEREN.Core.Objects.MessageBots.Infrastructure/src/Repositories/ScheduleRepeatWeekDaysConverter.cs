@@ -16,12 +16,10 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
                 return new ScheduleRepeatWeekDays();
             }
 
-            var data = value
+            return ScheduleRepeatWeekDays.ParseArray(value
                 .Split(',')
                 .Select(x => short.Parse(x))
-                .ToArray();
-
-            return ScheduleRepeatWeekDays.ParseArray(data);
+                .ToArray());
         }
 
         /// <summary>
@@ -34,9 +32,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
                 return null;
             }
 
-            var data = value.ToShortArray();
-
-            return string.Join(",", data);
+            return string.Join(",", value.ToShortArray());
         }
     }
 }
