@@ -76,8 +76,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Configuration.Objects
             // Provider registration is static and keyed by name; the key must match the provider
             // name stored on a message bot.
             MessageProviderFactories.RegisterProvider<EmailProvider, EmailMessageProviderFactory>(EmailProviderConstants.ProviderName);
-            // The Zenvia key is a literal here, while the e-mail key comes from a constant.
-            MessageProviderFactories.RegisterProvider<ZenviaProvider, ZenviaMessageProviderFactory>("Zenvia");
+            MessageProviderFactories.RegisterProvider<ZenviaProvider, ZenviaMessageProviderFactory>(ZenviaProviderConstants.ProviderName);
 
             //Pipelines
             services.AddTransient<MessageBotExecutePipelineTask>();
