@@ -68,7 +68,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Models.MessageBotRequests
 
 			request.AddEvent(new MessageBotRequestCreateEvent(
 			  request.Id.Value,
-			  (string)request.UpgradeCode,
+			  request.UpgradeCode,
 			  request.UserName,
 			  request.parameters.ToDictionary(p => p.Name, p => p.Value)
 			  ));

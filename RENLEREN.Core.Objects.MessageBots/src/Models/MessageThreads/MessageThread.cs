@@ -97,7 +97,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Models.MessageThreads
 
             UpdateLastActivity();
 
-            base.AddEvent(new MessageAddedToThreadEvent(Id, (Guid)messageId));
+            base.AddEvent(new MessageAddedToThreadEvent(Id, messageId));
 
             return true;
         }
@@ -105,11 +105,11 @@ namespace RENLEREN.Core.Objects.MessageBots.Models.MessageThreads
         internal void AddMessage(MessageId messageId, DateTime entryDate)
         {
             if (!AddMessageInternal(new MessageThreadMessage(messageId, entryDate), out _))
-                throw MessageAlreadyInThreadException.Create(Id, (Guid)messageId);
+                throw MessageAlreadyInThreadException.Create(Id, messageId);
 
             UpdateLastActivity();
 
-            base.AddEvent(new MessageAddedToThreadEvent(Id, (Guid)messageId));
+            base.AddEvent(new MessageAddedToThreadEvent(Id, messageId));
         }
 
         public bool AddParticipant(MessageThreadParticipantId id, string alias)
@@ -132,7 +132,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Models.MessageThreads
             {
                 UpdateLastActivity();
 
-                base.AddEvent(new ParticipantAddToThreadEvent(Id, (string)participantId, alias));
+                base.AddEvent(new ParticipantAddToThreadEvent(Id, participantId, alias));
             }
 
             return added;

@@ -96,7 +96,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Models.Schedules
 
             // Only Create raises the created event; the constructor alone is for loading existing
             // schedules.
-            instance.AddEvent(new ScheduleCreatedEvent(instance.Id, instance.Description, (string)instance.MessageBotUpgradeCode));
+            instance.AddEvent(new ScheduleCreatedEvent(instance.Id, instance.Description, instance.MessageBotUpgradeCode));
 
             return instance;
         }
