@@ -28,7 +28,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Models.Schedules
             return new ScheduleException("Configuração de repetição inválida: Nenhum dia da semana informado.");
         }
 
-        internal static ScheduleException InvalidRepeat_NoMonthkDay()
+        internal static ScheduleException InvalidRepeat_NoMonthDay()
         {
             return new ScheduleException("Configuração de repetição inválida: Dia do mês não informado.");
         }
