@@ -271,9 +271,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Models.Messages
 
         private static MessageId GenerateId()
         {
-            var guid = Guid.NewGuid();
-
-            return new MessageId(guid);
+            return new MessageId(Guid.NewGuid());
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Models.Schedules
             // code.
             MessageBot messageBot = store.Get(upgradeCode);
 
-            var schedule = Schedule.Create(
+            return Schedule.Create(
                 repo.NextId(),
                 description,
                 upgradeCode,
@@ -38,8 +38,6 @@ namespace RENLEREN.Core.Objects.MessageBots.Models.Schedules
                 0,
                 new ScheduleRepeatWeekDays(),
                 messageBot.Parameters.Select(p => new ScheduleParameter(p.Name, null)).ToList());
-
-            return schedule;
         }
     }
 }
