@@ -30,12 +30,12 @@ namespace RENLEREN.Core.Objects.MessageBots.Models.Messages
 
             string? alias, address;
 
-            var indexOf = displayAddress.IndexOf("<");
-            if (indexOf != -1)
+            var openBracketIndex = displayAddress.IndexOf("<");
+            if (openBracketIndex != -1)
             {
-                alias = displayAddress.Substring(0, indexOf).Trim().Trim('"').Trim();
+                alias = displayAddress.Substring(0, openBracketIndex).Trim().Trim('"').Trim();
                 // Only the outer brackets and spaces are trimmed; text after ">" is kept.
-                address = displayAddress.Substring(indexOf + 1).Trim(new char[] { '<', '>', ' ' });
+                address = displayAddress.Substring(openBracketIndex + 1).Trim(new char[] { '<', '>', ' ' });
             }
             else
             {
