@@ -64,7 +64,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.Serializatio
                     new StringEnumConverter(),
                     new UpgradeCodeConverter(),
                     new MultilineTextConverter(),
-                    new Converters.MessageBotProviderJsonConverter2()
+                    new Converters.MessageBotProviderWrappedJsonConverter()
                 }
             };
 

@@ -11,11 +11,11 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.Serializatio
     /// Provider converter for flat JSON where the object itself carries a type field naming the
     /// provider, e.g. {"type":"...", ...}.
     /// </summary>
-    public class MessageBotProviderJsonConverter1 : JsonConverter<IMessageProvider>
+    public class MessageBotProviderFlatJsonConverter : JsonConverter<IMessageProvider>
     {
         private const string TypePropertyName = nameof(IMessageProvider.Type);
 
-        public MessageBotProviderJsonConverter1()
+        public MessageBotProviderFlatJsonConverter()
         {
         }
 

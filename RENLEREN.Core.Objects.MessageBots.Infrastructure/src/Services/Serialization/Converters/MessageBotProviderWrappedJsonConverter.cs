@@ -11,11 +11,11 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.Serializatio
     /// Provider converter for wrapped JSON, where the single property name is the provider type,
     /// e.g. {"someType": {"type": "someType", ...}}.
     /// </summary>
-    public class MessageBotProviderJsonConverter2 : JsonConverter<IMessageProvider>
+    public class MessageBotProviderWrappedJsonConverter : JsonConverter<IMessageProvider>
     {
         private const string TypePropertyName = nameof(IMessageProvider.Type);
 
-        public MessageBotProviderJsonConverter2()
+        public MessageBotProviderWrappedJsonConverter()
         {
         }
 
