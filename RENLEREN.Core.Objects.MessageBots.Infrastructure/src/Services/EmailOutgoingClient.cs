@@ -75,7 +75,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
                 Port = settings.Port
             };
 
-            var client = new MailKitClienDisposeFix
+            var client = new MailKitClientDisposeFix
             {
                 SslProtocols = ParseSslProtocols(settings.SslProtocols),
                 ServerCertificateValidationCallback = ServerCeritificateCallback,

@@ -9,7 +9,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
     /// Disposes the memory streams behind each MIME part once a message is sent, since MimeKit does
     /// not release them on its own.
     /// </summary>
-    internal class MailKitClienDisposeFix : SmtpClient
+    internal class MailKitClientDisposeFix : SmtpClient
     {
         protected override void OnMessageSent(MessageSentEventArgs e)
         {
