@@ -13,7 +13,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
             if ("IMAP".Equals(settings.Protocol, StringComparison.OrdinalIgnoreCase))
                 return new EmailImapReceiver(settings);
             else if ("POP".Equals(settings.Protocol, StringComparison.OrdinalIgnoreCase))
-                return new Email.EmailPopReveicer(settings);
+                return new Email.EmailPopReceiver(settings);
             else
                 throw new NotImplementedException("Protocol not supported: " + settings.Protocol);
         }

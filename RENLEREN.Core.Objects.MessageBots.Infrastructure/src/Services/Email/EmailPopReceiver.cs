@@ -10,7 +10,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.Email
     /// Reads a POP3 mailbox without deleting anything and returns the UIDL of the last message
     /// handed on, so the next call resumes from it.
     /// </summary>
-    public partial class EmailPopReveicer : IEmailIncomingClient
+    public partial class EmailPopReceiver : IEmailIncomingClient
     {
         /// <summary>
         /// Mail is fetched over POP3 with MailKit's client.
@@ -18,7 +18,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.Email
         private readonly Pop3Client client;
         private readonly EmailIncomingSettings settings;
 
-        public EmailPopReveicer(EmailIncomingSettings settings)
+        public EmailPopReceiver(EmailIncomingSettings settings)
         {
             this.settings = settings;
             this.client = new Pop3Client { SslProtocols = EmailImapReceiver.ParseSslProtocols(settings.SslProtocols) };
