@@ -26,11 +26,9 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.Serializatio
                 throw new JsonSerializationException($"Invalid token type '{reader}'.");
             }
 
-            var jProps = JObject.Load(reader).Properties();
-
             // The first property whose name resolves to a provider type wins and the others are
             // ignored; if none match, existingValue is returned as passed, which may be null.
-            foreach (var property in jProps)
+            foreach (var property in JObject.Load(reader).Properties())
             {
                 var providerType = MessageProviderFactories.GetProviderType(property.Name);
                 if (providerType != null)
@@ -55,11 +53,11 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.Serializatio
             // formats without recursing back here.
             var jsonSerializer = serializer.Without(this);
 
-            var namingStategy = (serializer.ContractResolver as DefaultContractResolver)?.NamingStrategy;
+            var namingStrategy = (serializer.ContractResolver as DefaultContractResolver)?.NamingStrategy;
             // The wrapper key goes through the naming strategy too, so it is camel-cased like the
             // other property names.
-            var jName = namingStategy?.GetPropertyName(value.Type, false) ?? value.Type;
-            var jTypeName = namingStategy?.GetPropertyName(TypePropertyName, false) ?? TypePropertyName;
+            var jName = namingStrategy?.GetPropertyName(value.Type, false) ?? value.Type;
+            var jTypeName = namingStrategy?.GetPropertyName(TypePropertyName, false) ?? TypePropertyName;
             var jobj = JObject.FromObject(value, jsonSerializer);
             if (!jobj.ContainsKey(jTypeName))
             {
