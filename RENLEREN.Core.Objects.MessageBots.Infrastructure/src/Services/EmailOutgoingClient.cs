@@ -78,7 +78,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
             var client = new MailKitClientDisposeFix
             {
                 SslProtocols = ParseSslProtocols(settings.SslProtocols),
-                ServerCertificateValidationCallback = ServerCeritificateCallback,
+                ServerCertificateValidationCallback = ServerCertificateCallback,
             };
 
             try
@@ -145,7 +145,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
             return result;
         }
 
-        private bool ServerCeritificateCallback(object sender, X509Certificate certificate, X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
+        private bool ServerCertificateCallback(object sender, X509Certificate certificate, X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
         {
             return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
         }
@@ -156,7 +156,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
             var messageBody = new System.Text.StringBuilder();
             // Missing per-message settings deserialize from an empty JSON object, which gives the
             // default options.
-            var settings = serializer.Deserialize<EmailMessageSettings>(messageInfo.Settings ?? "{}");
+            var messageSettings = serializer.Deserialize<EmailMessageSettings>(messageInfo.Settings ?? "{}");
 
             if (!string.IsNullOrEmpty(messageInfo.Sender?.Address))
                 mimeMessage.From.Add(new MailboxAddress(messageInfo.Sender.DisplayName, messageInfo.Sender.Address));
@@ -186,17 +186,17 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
                     mimeMessage.Bcc.Add(new MailboxAddress(recipient.DisplayName, recipient.Address));
             }
 
-            if (settings.ReplyTo != null)
-                mimeMessage.ReplyTo.Add(new MailboxAddress(settings.ReplyTo.DisplayName, settings.ReplyTo.Address));
+            if (messageSettings.ReplyTo != null)
+                mimeMessage.ReplyTo.Add(new MailboxAddress(messageSettings.ReplyTo.DisplayName, messageSettings.ReplyTo.Address));
 
             mimeMessage.Priority = MessagePriority.Normal;
             mimeMessage.Subject = messageInfo.Subject;
 
-            var messageBodyFormat = settings.IsBodyHtml ? TextFormat.Html : TextFormat.Plain;
+            var messageBodyFormat = messageSettings.IsBodyHtml ? TextFormat.Html : TextFormat.Plain;
 
             messageBody.Append(messageInfo.Body);
 
-            var list = new List<MessageInfoAttachment>();
+            var externalAttachments = new List<MessageInfoAttachment>();
             var filesToAttach = new Multipart("mixed");
             BlobReferenceResourceName blobReference = default;
 
@@ -206,7 +206,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
             {
                 if (!BlobReferenceResourceName.TryParse(mailAttachment.FileUri, ref blobReference))
                 {
-                    list.Add(mailAttachment);
+                    externalAttachments.Add(mailAttachment);
                     continue;
                 }
 
@@ -221,13 +221,13 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
                 filesToAttach.Add(attachment);
             }
 
-            if (list.Any())
+            if (externalAttachments.Any())
             {
                 // ForceAttachments downloads each remaining URI into memory, and a single failed
                 // download aborts the whole message.
-                if (settings.ForceAttachments)
+                if (messageSettings.ForceAttachments)
                 {
-                    foreach (var item in list)
+                    foreach (var item in externalAttachments)
                     {
                         MimeContent mimeContent;
 
@@ -273,7 +273,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
                             .AppendLine();
                     }
 
-                    foreach (var item in list)
+                    foreach (var item in externalAttachments)
                     {
                         if (messageBodyFormat == TextFormat.Html)
                         {
