@@ -268,20 +268,20 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
 
             // Inline parts are added as files as well, so a part counted both as an attachment and
             // as inline can be added twice.
-            foreach (var attachment in messageFromServer.BodyParts)
+            foreach (var part in messageFromServer.BodyParts)
             {
-                if (attachment.ContentDisposition != null && attachment.ContentDisposition.Disposition == "inline")
+                if (part.ContentDisposition != null && part.ContentDisposition.Disposition == "inline")
                 {
-                    string fileName = attachment.ContentDisposition.FileName ?? attachment.ContentType.Name;
+                    string fileName = part.ContentDisposition.FileName ?? part.ContentType.Name;
 
                     using var ms = new MemoryStream();
 
-                    if (attachment is MessagePart rfc822)
+                    if (part is MessagePart rfc822)
                         await rfc822.Message.WriteToAsync(ms, cancellationToken);
                     else
-                        await (attachment as MimePart).Content.DecodeToAsync(ms, cancellationToken);
+                        await (part as MimePart).Content.DecodeToAsync(ms, cancellationToken);
 
-                    message.AddFile(new ByteArrayFileInstance(ms.ToArray(), fileName, MimeType.Parse(attachment.ContentType.MimeType)));
+                    message.AddFile(new ByteArrayFileInstance(ms.ToArray(), fileName, MimeType.Parse(part.ContentType.MimeType)));
                 }
             }
 
@@ -291,14 +291,14 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services
         /// <summary>
         /// Accepts only the "validity:id" form written by ReceiveAsync, for example "1700:42".
         /// </summary>
-        private bool TryParseUniqueId(string messageId, out UniqueId uid)
+        private bool TryParseUniqueId(string cursor, out UniqueId uid)
         {
-            if (messageId != null)
+            if (cursor != null)
             {
-                var result = System.Text.RegularExpressions.Regex.Match(messageId, @"^(\d+)\:(\d+)$");
-                if (result.Success)
+                var match = System.Text.RegularExpressions.Regex.Match(cursor, @"^(\d+)\:(\d+)$");
+                if (match.Success)
                 {
-                    uid = new UniqueId(Convert.ToUInt32(result.Groups[1].Value), Convert.ToUInt32(result.Groups[2].Value));
+                    uid = new UniqueId(Convert.ToUInt32(match.Groups[1].Value), Convert.ToUInt32(match.Groups[2].Value));
                     return true;
                 }
             }
