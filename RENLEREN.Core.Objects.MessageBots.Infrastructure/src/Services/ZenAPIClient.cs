@@ -230,9 +230,8 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services {
 
             }
 
-            var attachments = messageInfo.Attachments;
             // Attachments must not be null; an empty list adds nothing.
-            foreach (var attachment in attachments) {
+            foreach (var attachment in messageInfo.Attachments) {
 
                 string fileUrl;
 
