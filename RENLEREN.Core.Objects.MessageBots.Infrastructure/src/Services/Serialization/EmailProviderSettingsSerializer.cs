@@ -49,7 +49,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.Serializatio
         /// </summary>
         private JsonSerializerSettings CreateSettings()
         {
-            var settings = new JsonSerializerSettings()
+            return new JsonSerializerSettings()
             {
 #pragma warning disable CS0618 // O tipo ou membro é obsoleto
                 ContractResolver = new PrivateSetterContractResolver()
@@ -64,8 +64,6 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.Serializatio
                     new MessageInfoAddressConverter()
                 }
             };
-
-            return settings;
         }
     }
 }

@@ -50,7 +50,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.Serializatio
         /// </summary>
         private JsonSerializerSettings CreateSettings()
         {
-            var settings = new JsonSerializerSettings()
+            return new JsonSerializerSettings()
             {
 #pragma warning disable CS0618 // O tipo ou membro é obsoleto
                 ContractResolver = new PrivateSetterContractResolver()
@@ -67,8 +67,6 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.Serializatio
                     new Converters.MessageBotProviderWrappedJsonConverter()
                 }
             };
-
-            return settings;
         }
     }
 }

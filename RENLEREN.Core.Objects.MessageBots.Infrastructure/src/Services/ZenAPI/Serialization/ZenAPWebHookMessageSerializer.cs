@@ -44,7 +44,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.ZenAPI.Seria
 
         private JsonSerializerSettings CreateSettings()
         {
-            var settings = new JsonSerializerSettings()
+            return new JsonSerializerSettings()
             {
 #pragma warning disable CS0618 // O tipo ou membro é obsoleto
                 ContractResolver = new PrivateSetterContractResolver()
@@ -58,8 +58,6 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.ZenAPI.Seria
                     new ZenAPIMessageContentConverter()
                 }
             };
-
-            return settings;
         }
     }
 }
