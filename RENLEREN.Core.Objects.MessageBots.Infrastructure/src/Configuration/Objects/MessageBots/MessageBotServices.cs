@@ -138,7 +138,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Configuration.Objects
             services.AddTransient<IJsonSerializer<EmailMessageSettings>, EmailProviderSettingsSerializer>();
             // Each serializer is resolved by its model type, so each model has exactly one
             // serializer registered.
-            services.AddTransient<IJsonSerializer<ZenAPIWebHookMessageServiceModel>, ZenAPWebHookMessageSerializer>();
+            services.AddTransient<IJsonSerializer<ZenAPIWebHookMessageServiceModel>, ZenAPIWebHookMessageSerializer>();
         }
     }
 }

@@ -11,7 +11,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Services.ZenAPI.Seria
     /// Reads incoming webhook payloads; only the content converter is registered, so enums use
     /// their default numeric form.
     /// </summary>
-    public class ZenAPWebHookMessageSerializer : IJsonSerializer<ZenAPIWebHookMessageServiceModel>
+    public class ZenAPIWebHookMessageSerializer : IJsonSerializer<ZenAPIWebHookMessageServiceModel>
     {
         public ZenAPIWebHookMessageServiceModel Deserialize(string json)
         {
