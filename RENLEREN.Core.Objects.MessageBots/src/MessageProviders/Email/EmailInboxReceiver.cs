@@ -34,7 +34,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
 
             // Outgoing provider ids for this inbox across all versions; a reply is only kept if it
             // references one of these.
-            var messagesOUT = await unitOfWork.GetRepository<IMessageRepository>()
+            var outgoingProviderIds = await unitOfWork.GetRepository<IMessageRepository>()
                .ListProviderIdsAsync(
                     MessageStatusFilter.All,
                     MessageDirection.OUT,
@@ -42,7 +42,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
 
             // Incoming provider ids already stored for this inbox, so a message seen on an earlier
             // run is not saved twice.
-            var messagesIN = await unitOfWork.GetRepository<IMessageRepository>()
+            var incomingProviderIds = await unitOfWork.GetRepository<IMessageRepository>()
                 .ListProviderIdsAsync(
                     MessageStatusFilter.All,
                     MessageDirection.IN,
@@ -58,8 +58,8 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                     inbox.LastOccur,
                     inbox.LastMessageId,
                     m =>
-                        messagesOUT.Any(id => m.MessageIdReferences.Contains(id.Value))
-                        && !messagesIN.Any(id => id.Value == m.MessageId),
+                        outgoingProviderIds.Any(id => m.MessageIdReferences.Contains(id.Value))
+                        && !incomingProviderIds.Any(id => id.Value == m.MessageId),
                     msg => SaveMessage(msg, inbox),
                     cancellationToken);
                 inbox.Update(result);
@@ -91,27 +91,27 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
 
             var attachments = new System.Collections.Generic.List<MessageAttachment>();
 
-            foreach (IFileInstance attchFile in proto.Files)
+            foreach (IFileInstance attachmentFile in proto.Files)
             {
                 BlobInfo blob;
 
                 // The attachment stream is copied into memory because the blob store takes a byte
                 // array.
                 using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
-                using (System.IO.Stream stream = attchFile.CreateStream())
+                using (System.IO.Stream stream = attachmentFile.CreateStream())
                 {
                     stream.CopyTo(ms);
-                    blob = this.blobStore.SetBlob(attchFile.MimeType, ms.ToArray());
+                    blob = this.blobStore.SetBlob(attachmentFile.MimeType, ms.ToArray());
                 }
 
                 // The reference name ties the blob to the provider message id and the file name.
-                var referenceName = $"MessageProviderId: {proto.ProviderId.Value}, FileName: {attchFile.Name}";
+                var referenceName = $"MessageProviderId: {proto.ProviderId.Value}, FileName: {attachmentFile.Name}";
 
-                var blobRef = blobStore.CreateBlobReference(blob.Hash, attchFile.MimeType, referenceName);
+                var blobRef = blobStore.CreateBlobReference(blob.Hash, attachmentFile.MimeType, referenceName);
 
-                var uri = BlobReferenceResourceName.CreateUri((string)blobRef, attchFile.Name);
+                var uri = BlobReferenceResourceName.CreateUri(blobRef, attachmentFile.Name);
 
-                attachments.Add(new MessageAttachment(uri, new AttachmentFileName(attchFile.Name), blob.MimeType));
+                attachments.Add(new MessageAttachment(uri, new AttachmentFileName(attachmentFile.Name), blob.MimeType));
             }
 
             var message = Models.Messages.Message.CreateIN(
@@ -134,8 +134,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                 message.AddReferencedProviderIds(proto.References.ToArray());
             }
 
-            var repoMessage = unitOfWork.GetRepository<IMessageRepository>();
-            repoMessage.Add(message);
+            unitOfWork.GetRepository<IMessageRepository>().Add(message);
         }
     }
 }
