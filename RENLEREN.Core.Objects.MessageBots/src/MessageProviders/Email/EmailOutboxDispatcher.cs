@@ -44,7 +44,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                 null,
                 null,
                 null,
-                (string)outbox.Id,
+                outbox.Id,
                 null,
                 null,
                 null)
@@ -71,7 +71,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
             var outbox = this.unitOfWork.GetRepository<IMessageOutboxRepository>().Get(message.OutboxId);
             if (outbox == null)
             {
-                throw MessageOutboxNotFoundException.Create((string)message.OutboxId);
+                throw MessageOutboxNotFoundException.Create(message.OutboxId);
             }
 
             await this.DispatchMessagesAsync(outbox, new[] { message}, cancellationToken);
@@ -169,9 +169,9 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                 }
             }
 
-            foreach (var attchmnt in message.Attachments)
+            foreach (var attachment in message.Attachments)
             {
-                builder.AddAttachment(attchmnt.FileUri, (string)attchmnt.FileName, attchmnt.MimeType);
+                builder.AddAttachment(attachment.FileUri, attachment.FileName, attachment.MimeType);
             }
 
             builder.Settings = message.Settings;
