@@ -38,7 +38,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
         private readonly MessageBotLocalization messageBotLocalization;
         private readonly EmailProviderLocalization emailLocalization;
         private readonly EmailInboxOutboxPrototypeFactory outboxFactory;
-        private readonly EmailInboxPrototypeFactory inboxProvider;
+        private readonly EmailInboxPrototypeFactory inboxFactory;
 
         public EmailMessageBotExecutionHandler(
             IMessageBotAttachmentGenerator messageBotAttachmentGenerator,
@@ -54,7 +54,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
             this.messageBotLocalization = messageBotLocalization;
             this.emailLocalization = emailLocalization;
             this.outboxFactory = new EmailInboxOutboxPrototypeFactory(hasher, serializer, emailLocalization);
-            this.inboxProvider = new EmailInboxPrototypeFactory(hasher, serializer, emailLocalization);
+            this.inboxFactory = new EmailInboxPrototypeFactory(hasher, serializer, emailLocalization);
         }
 
         public async Task<Models.Messages.Message> HandleAsync(MessageBotContext context, CancellationToken cancellationToken)
@@ -139,12 +139,12 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
             {
                 bool.TryParse(email.Outgoing.EnableSsl, out ssl);
             }
-            if (!context.TryGetValue(email.Outgoing.SslProtocols, out string outboxProtocol))
+            if (!context.TryGetValue(email.Outgoing.SslProtocols, out string sslProtocols))
             {
-                outboxProtocol = email.Outgoing.SslProtocols;
+                sslProtocols = email.Outgoing.SslProtocols;
             }
 
-            EmailOutgoingSettings outgoingSettings = new EmailOutgoingSettings(protocol, serverAddress, port, ssl, user, pwd, ParseSslProtocols(outboxProtocol));
+            EmailOutgoingSettings outgoingSettings = new EmailOutgoingSettings(protocol, serverAddress, port, ssl, user, pwd, ParseSslProtocols(sslProtocols));
 
             // Incoming settings stay null when the provider has no incoming configuration, and
             // then no inbox is attached to the message.
@@ -167,13 +167,13 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                 {
                     bool.TryParse(email.Incoming.EnableSsl, out inboxSsl);
                 }
-                if (!context.TryGetValue(email.Incoming.SslProtocols, out string SslProtocols))
+                if (!context.TryGetValue(email.Incoming.SslProtocols, out string inboxSslProtocols))
                 {
-                    SslProtocols = email.Incoming.SslProtocols;
+                    inboxSslProtocols = email.Incoming.SslProtocols;
                 }
 
                 // The incoming connection uses the same user and password as the outgoing one.
-                incomingSettings = new EmailIncomingSettings(inboxProtocol, inboxServer, inboxPort, inboxSsl, user, pwd, ParseSslProtocols(SslProtocols));
+                incomingSettings = new EmailIncomingSettings(inboxProtocol, inboxServer, inboxPort, inboxSsl, user, pwd, ParseSslProtocols(inboxSslProtocols));
             }
 
             string body;
@@ -250,9 +250,9 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
             var readableText = GenerateReadableText(rawBody, mimeType);
 
             var messageAttachments = new System.Collections.Generic.List<MessageAttachment>();
-            foreach (var attch in await this.messageBotAttachmentGenerator.GenerateAsync(context, cancellationToken))
+            foreach (var attachment in await this.messageBotAttachmentGenerator.GenerateAsync(context, cancellationToken))
             {
-                messageAttachments.Add(new MessageAttachment(attch.Uri, new AttachmentFileName(attch.FileName), attch.MimeType));
+                messageAttachments.Add(new MessageAttachment(attachment.Uri, new AttachmentFileName(attachment.FileName), attachment.MimeType));
             }
 
             var msg = Models.Messages.Message.CreateOUT(
@@ -269,14 +269,11 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                 attachments: messageAttachments);
 
             // The outbox and the optional inbox are kept on the message's Temp holder.
-            var outgoingInboxOutbox = this.outboxFactory.Create(outgoingSettings);
-
-            msg.Temp.Outbox = outgoingInboxOutbox;
+            msg.Temp.Outbox = this.outboxFactory.Create(outgoingSettings);
 
             if (incomingSettings != null)
             {
-                var incomingOutbox = this.inboxProvider.Create(incomingSettings);
-                msg.Temp.Inbox = incomingOutbox;
+                msg.Temp.Inbox = this.inboxFactory.Create(incomingSettings);
             }
 
             return msg;
