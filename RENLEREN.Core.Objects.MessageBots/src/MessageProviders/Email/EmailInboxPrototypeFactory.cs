@@ -119,13 +119,13 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                 settings.Pwd,
             };
 
-            string outboxIdFragment = string.Join("\t", parts);
+            string inboxIdFragment = string.Join("\t", parts);
 
             // The SHA-1 hash is taken of the UTF-8 bytes of the joined text, so the password is in
             // the id only as part of that hash.
-            outboxIdFragment = hasher.SHA1(System.Text.Encoding.UTF8.GetBytes(outboxIdFragment));
+            inboxIdFragment = hasher.SHA1(System.Text.Encoding.UTF8.GetBytes(inboxIdFragment));
 
-            return new MessageInboxId(outboxIdFragment);
+            return new MessageInboxId(inboxIdFragment);
         }
     }
 }

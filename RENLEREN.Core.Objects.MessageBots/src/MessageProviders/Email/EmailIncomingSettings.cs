@@ -14,7 +14,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
         {
         }
 
-        public EmailIncomingSettings(string protocol, string server, int port, bool sSL, string user, string pwd, string[] sslProtocols)
+        public EmailIncomingSettings(string protocol, string server, int port, bool ssl, string user, string pwd, string[] sslProtocols)
         {
             // Protocol, server and user are required; pwd and sslProtocols may be null.
             if (string.IsNullOrEmpty(protocol) || string.IsNullOrEmpty(server) || string.IsNullOrEmpty(user))
@@ -23,7 +23,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
             this.Protocol = protocol;
             this.Server = server;
             this.Port = port;
-            this.SSL = sSL;
+            this.SSL = ssl;
             this.User = user;
             this.Pwd = pwd;
             this.SslProtocols = sslProtocols;
