@@ -26,9 +26,9 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders
         {
         }
 
-        public static UnexpectedMessageProviderException Create(string expextedProvider, string provider)
+        public static UnexpectedMessageProviderException Create(string expectedProvider, string provider)
         {
-            return new UnexpectedMessageProviderException($"O tipo de provedor de mensagens esperado é '{expextedProvider}', mas o provedor informado foi '{provider}'.");
+            return new UnexpectedMessageProviderException($"O tipo de provedor de mensagens esperado é '{expectedProvider}', mas o provedor informado foi '{provider}'.");
         }
     }
 
