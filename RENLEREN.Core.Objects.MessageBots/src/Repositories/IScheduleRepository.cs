@@ -10,7 +10,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Repositories {
 		void Add(Schedule schedule);
 		void Update(Schedule schedule);
 		void Delete(Schedule schedule);
-		Schedule Get(ScheduleId schedule);
+		Schedule Get(ScheduleId scheduleId);
 		/// <summary>
 		/// enabledOnly set to true leaves out disabled schedules.
 		/// </summary>
