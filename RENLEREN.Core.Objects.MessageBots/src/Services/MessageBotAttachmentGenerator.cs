@@ -64,59 +64,59 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
             // Static files
             if (message.Files != null)
             {
-                foreach (var value in message.Files)
+                foreach (var fileReference in message.Files)
                 {
-                    var streams = new List<IFileInstance>();
+                    var fileInstances = new List<IFileInstance>();
 
                     // Consulta Grid Excel
-                    if ("RENLEREN.ConsultaGrid" == value.Type)
+                    if ("RENLEREN.ConsultaGrid" == fileReference.Type)
                     {
                         // A missing "format" option leaves format null, so anything other than
                         // "Excel" (in any letter case) falls back to CSV.
-                        value.Options.TryGetValue("format", out var format);
+                        fileReference.Options.TryGetValue("format", out var format);
                         if ("Excel".Equals(format, StringComparison.InvariantCultureIgnoreCase))
-                            streams.Add(await this.messageBotFileProvider.GetConsultaExcelAsync(value.UpgradeCode, value.Parameters));
+                            fileInstances.Add(await this.messageBotFileProvider.GetConsultaExcelAsync(fileReference.UpgradeCode, fileReference.Parameters));
                         else
-                            streams.Add(await this.messageBotFileProvider.GetConsultaCSVAsync(value.UpgradeCode, value.Parameters));
+                            fileInstances.Add(await this.messageBotFileProvider.GetConsultaCSVAsync(fileReference.UpgradeCode, fileReference.Parameters));
                     }
 
                     // Consulta RPT
-                    else if ("RENLEREN.ConsultaRPT" == value.Type)
+                    else if ("RENLEREN.ConsultaRPT" == fileReference.Type)
                     {
-                        streams.Add(await this.messageBotFileProvider.GetRPTExportAsync(value.UpgradeCode, value.Parameters));
+                        fileInstances.Add(await this.messageBotFileProvider.GetRPTExportAsync(fileReference.UpgradeCode, fileReference.Parameters));
                     }
 
                     // FileExtractor
-                    else if ("RENLEREN.FileExtractor" == value.Type)
+                    else if ("RENLEREN.FileExtractor" == fileReference.Type)
                     {
                         // An extractor may yield several files, so all of them are added; the
                         // other types yield exactly one.
-                        streams.AddRange(await this.messageBotFileProvider.GetFromExtractorAsync(value.UpgradeCode, value.Parameters));
+                        fileInstances.AddRange(await this.messageBotFileProvider.GetFromExtractorAsync(fileReference.UpgradeCode, fileReference.Parameters));
                     }
                     else
                     {
-                        throw new NotSupportedException(this.localization.NotSupportedObjectType(value.Type));
+                        throw new NotSupportedException(this.localization.NotSupportedObjectType(fileReference.Type));
                     }
 
                     // Store file on BlobStore
-                    foreach (var stream in streams)
+                    foreach (var fileInstance in fileInstances)
                     {
                         BlobInfo blobInfo;
-                        using (var inputStream = stream.CreateStream())
+                        using (var inputStream = fileInstance.CreateStream())
                         using (var memory = new System.IO.MemoryStream())
                         {
                             // The stream is copied fully into memory because SetBlob takes a byte
                             // array; large files are therefore held in memory whole.
                             inputStream.CopyTo(memory);
-                            blobInfo = this.blobStore.SetBlob(stream.MimeType, memory.ToArray());
+                            blobInfo = this.blobStore.SetBlob(fileInstance.MimeType, memory.ToArray());
                         }
                         // The reference is keyed by the content hash, so identical file contents
                         // share one stored blob while each attachment keeps its own name.
-                        var blobRef = this.blobStore.CreateBlobReference(blobInfo.Hash, stream.MimeType, "MessageBot - FileName: " + stream.Name);
-                        attachments.Add(new MessageAttachmentPrototype(BlobReferenceResourceName.CreateUri(blobRef), stream.MimeType, stream.Name));
+                        var blobRef = this.blobStore.CreateBlobReference(blobInfo.Hash, fileInstance.MimeType, "MessageBot - FileName: " + fileInstance.Name);
+                        attachments.Add(new MessageAttachmentPrototype(BlobReferenceResourceName.CreateUri(blobRef), fileInstance.MimeType, fileInstance.Name));
                         // The file instance is disposed only after its stream and metadata have
                         // been read for the attachment.
-                        if (stream is IDisposable disposable) disposable.Dispose();
+                        if (fileInstance is IDisposable disposable) disposable.Dispose();
                     }
                 }
             }
@@ -125,14 +125,14 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
             var external = message.ExternalFiles;
             if (external != null)
             {
-                var conn = external.DataSource?.DB;
+                var dbDataSource = external.DataSource?.DB;
 
                 // A database source with SQL takes priority; the fixed URL below is used only when
                 // there is no such source.
-                if (conn != null && conn.Sql != null)
+                if (dbDataSource != null && dbDataSource.Sql != null)
                 {
                     // Sets external files
-                    var sql = conn.Sql.Text;
+                    var sql = dbDataSource.Sql.Text;
                     // Marks fill placeholders and pre-execution conditions before the SQL runs, so
                     // the logged text is the SQL actually executed.
                     sql = this.sqlParserBuilderFactory.Create()
@@ -141,7 +141,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
                                                       .Build()
                                                       .Parse(sql);
 
-                    var connectionCtx = this.dbConnectionContextProvider.Get(conn.ConnectionId);
+                    var connectionCtx = this.dbConnectionContextProvider.Get(dbDataSource.ConnectionId);
                     using (var dataProvider = this.dataProviderFactory.Create(connectionCtx))
                     using (var cmd = connectionCtx.CreateCommand())
                     {
@@ -151,7 +151,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
                         var diagnostics = dataProvider.GetDiagnostics();
                         // The event records the parsed SQL, elapsed time and the returned rows for
                         // this run.
-                        context.AddEvent(new SqlCommandExecutedEvent("Comando SQL da Fonte de Dados dos Arquivos Externos do Bot de Mensagens Executado", context.UserName, context.MessageBot.DisplayName, context.UpgradeCode, conn.ConnectionId, sql, diagnostics.ElapsedTime, rows));
+                        context.AddEvent(new SqlCommandExecutedEvent("Comando SQL da Fonte de Dados dos Arquivos Externos do Bot de Mensagens Executado", context.UserName, context.MessageBot.DisplayName, context.UpgradeCode, dbDataSource.ConnectionId, sql, diagnostics.ElapsedTime, rows));
 
                         // Add attachment rows to builder
                         foreach (var row in rows)
