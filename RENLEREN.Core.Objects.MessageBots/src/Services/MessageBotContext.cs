@@ -101,7 +101,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
         /// Marks start from the object context, then bot parameters, then data-source members; null
         /// dictionaries add nothing.
         /// </summary>
-        public MessageBotContext Create(MessageBot messageBot, IDictionary<string, object> parameters, IDictionary<string, object> dataSource, ObjectContext context)
+        public MessageBotContext Create(MessageBot messageBot, IDictionary<string, object> parameters, IDictionary<string, object> record, ObjectContext context)
         {
             Guard.Argument(messageBot, nameof(messageBot)).Against.Null();
             Guard.Argument(context, nameof(context)).Against.Null();
@@ -111,9 +111,9 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
             {
                 marks.AddRange(CreateParametersMarks(messageBot, parameters));
             }
-            if (dataSource != null)
+            if (record != null)
             {
-                marks.AddRange(CreateDataSourceMarks(messageBot, dataSource));
+                marks.AddRange(CreateDataSourceMarks(messageBot, record));
             }
 
             return new MessageBotContext(
@@ -147,7 +147,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
             }
         }
 
-        public static IEnumerable<PlaceHolder> CreateDataSourceMarks(MessageBot messageBot, IDictionary<string, object> dataSource)
+        public static IEnumerable<PlaceHolder> CreateDataSourceMarks(MessageBot messageBot, IDictionary<string, object> record)
         {
             if (messageBot.DataSource?.Members != null)
             {
@@ -155,7 +155,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
                 {
                     // Member names match the supplied row case-sensitively; a missing member
                     // yields a mark with a null value.
-                    dataSource.TryGetValue(datasourceMember.Name, out var value);
+                    record.TryGetValue(datasourceMember.Name, out var value);
                     yield return PlaceHolderFactory.DataSourceMember(
                         messageBot.DataSource.Name,
                         datasourceMember.Name,

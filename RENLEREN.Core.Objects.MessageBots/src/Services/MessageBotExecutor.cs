@@ -155,15 +155,15 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
         }
 
         /// <summary>
-        /// Builds, records and queues one message; dataSource is the current row, or null when the
+        /// Builds, records and queues one message; record is the current row, or null when the
         /// bot has no query.
         /// </summary>
-        private async Task ExecuteOneTime(MessageBot messageBot, IDictionary<string, object> parameters, IDictionary<string, object> dataSource, ObjectContext context)
+        private async Task ExecuteOneTime(MessageBot messageBot, IDictionary<string, object> parameters, IDictionary<string, object> record, ObjectContext context)
         {
             var messageBotContextFactory = new MessageBotContextFactory();
-            var messageBotContext = messageBotContextFactory.Create(messageBot, parameters, dataSource, context);
-            var provider = this.providerFactories.GetFactory(messageBotContext.MessageBot.Provider.Type);
-            var handler = provider.CreateMessageBotExecutionHandler();
+            var messageBotContext = messageBotContextFactory.Create(messageBot, parameters, record, context);
+            var providerFactory = this.providerFactories.GetFactory(messageBotContext.MessageBot.Provider.Type);
+            var handler = providerFactory.CreateMessageBotExecutionHandler();
 
             using (var creatingMessageLogger = context.ScopedLogger.StartItem<MessageBotExecutor>($"Criando mensagem ({messageBotContext.MessageBot.Provider.Type})"))
             {
