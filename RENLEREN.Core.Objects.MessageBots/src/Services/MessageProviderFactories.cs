@@ -67,12 +67,12 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
         {
             Guard.Argument(providerName, nameof(providerName)).Against.NullOrWhiteSpace().KeywordViolation();
 
-            if (ProviderTypeMap.TryGetValue(providerName, out var provider) == false)
+            if (ProviderTypeMap.TryGetValue(providerName, out var providerType) == false)
             {
                 throw new InvalidOperationException($"Message provider '{providerName}' was not registered.");
             }
 
-            return provider;
+            return providerType;
         }
     }
 
