@@ -1,3 +1,4 @@
+using RENLEREN.Core.Objects.MessageBots.Constants;
 using RENLEREN.Core.Objects.MessageBots.Localization;
 using RENLEREN.Core.Objects.Shared;
 using RENLEREN.Core.Objects.Shared.Blobs;
@@ -69,7 +70,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
                     var fileInstances = new List<IFileInstance>();
 
                     // Consulta Grid Excel
-                    if ("RENLEREN.ConsultaGrid" == fileReference.Type)
+                    if (KnownObjectTypes.Grid == fileReference.Type)
                     {
                         // A missing "format" option leaves format null, so anything other than
                         // "Excel" (in any letter case) falls back to CSV.
@@ -81,13 +82,13 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
                     }
 
                     // Consulta RPT
-                    else if ("RENLEREN.ConsultaRPT" == fileReference.Type)
+                    else if (KnownObjectTypes.RPT == fileReference.Type)
                     {
                         fileInstances.Add(await this.messageBotFileProvider.GetRPTExportAsync(fileReference.UpgradeCode, fileReference.Parameters));
                     }
 
                     // FileExtractor
-                    else if ("RENLEREN.FileExtractor" == fileReference.Type)
+                    else if (KnownObjectTypes.FileExtractor == fileReference.Type)
                     {
                         // An extractor may yield several files, so all of them are added; the
                         // other types yield exactly one.

@@ -1,6 +1,7 @@
 using RENLEREN.Core.Objects.Shared;
 using System.Collections.Generic;
 using System;
+using RENLEREN.Core.Objects.MessageBots.Constants;
 using RENLEREN.Core.Objects.MessageBots.ObjectModels;
 using RENLEREN.Core.Objects.Shared.ObjectModels.DataSources;
 
@@ -21,7 +22,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
             if (obj.DataSource?.DB is DataSourceDataBase dbDatasource)
             {
                 // Only database data sources produce a dependence; other kinds are ignored.
-                yield return new ObjectDependence(dbDatasource.ConnectionId, "RENLEREN.Connection", dbDatasource.ConnectionName);
+                yield return new ObjectDependence(dbDatasource.ConnectionId, KnownObjectTypes.Connection, dbDatasource.ConnectionName);
             }
 
             // Messages
@@ -45,7 +46,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
                     {
                         // External files depend only on their database connection, since their
                         // links are read at run time.
-                        yield return new ObjectDependence(dbExternalDatasource.ConnectionId, "RENLEREN.Connection", dbExternalDatasource.ConnectionName);
+                        yield return new ObjectDependence(dbExternalDatasource.ConnectionId, KnownObjectTypes.Connection, dbExternalDatasource.ConnectionName);
                     }
                 }
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using RENLEREN.Core.Objects.MessageBots.Constants;
 using RENLEREN.Core.Objects.MessageBots.Localization;
 using RENLEREN.Core.Objects.MessageBots.ObjectModels;
 using RENLEREN.Core.Objects.Shared.Validations;
@@ -172,7 +173,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
                 context.State.AddError(localization.ReferencedObjectTypeForFilesMustBeSpecified(), 
                     pathFactory.Forward(nameof(file.Type)));
             }
-            else if (new[] {"RENLEREN.Form", "RENLEREN.ConsultaGrid", "RENLEREN.ConsultaRPT", "RENLEREN.FileExtractor"}.Contains(file.Type) == false)
+            else if (new[] {KnownObjectTypes.Form, KnownObjectTypes.Grid, KnownObjectTypes.RPT, KnownObjectTypes.FileExtractor}.Contains(file.Type) == false)
             {
                 context.State.AddError(localization.NotSupportedObjectType(file.Type), 
                     pathFactory.Forward(nameof(file.Type)));
