@@ -167,15 +167,15 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
          OnRemove(schedule);
       }
 
-      public Schedule Get(ScheduleId schedule)
+      public Schedule Get(ScheduleId scheduleId)
       {
-         if (schedule == null) throw new ArgumentNullException(nameof(schedule));
+         if (scheduleId == null) throw new ArgumentNullException(nameof(scheduleId));
 
          using (DbCommand cmd = connectionContext.CreateCommand())
          {
             // The join yields one row per parameter; SingleOrDefault still sees one schedule
             // because ReadSchedules groups the rows by id. A missing id returns null.
-            cmd.CommandText = GenerateSELECT($"t.id = {schedule.Value}");
+            cmd.CommandText = GenerateSELECT($"t.id = {scheduleId.Value}");
             using (DbDataReader reader = cmd.ExecuteReader())
             {
                return ReadSchedules(reader).SingleOrDefault();
