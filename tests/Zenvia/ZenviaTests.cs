@@ -110,7 +110,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Tests.Zenvia
         {
             var cacheProvider = fixture.Services.GetRequiredService<ICacheProvider>();
             var parser = new ZenviaTemplateParser(fixture.Services.GetRequiredService<IZenAPITemplateClientFactory>(), cacheProvider);
-            parser.Initilize(Token);
+            parser.Initialize(Token);
 
             var text = await parser.ParseAsync(TemplateId, new Dictionary<string, string> { ["name"] = "Ann", ["order"] = "117" }, CancellationToken.None);
 

@@ -12,7 +12,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
     public class ZenviaTemplateParser : IDisposable, IMessageBotTemplateParser
     {
         #region Fields...
-        private readonly TimeSpan cacheExiration = TimeSpan.FromHours(1);
+        private readonly TimeSpan cacheExpiration = TimeSpan.FromHours(1);
         private readonly ICache cache;
         private readonly IZenAPITemplateClientFactory clientFactory;
         private string _apiToken = null;
@@ -32,8 +32,8 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
         #endregion
 
         #region Methods...
-        #region Initilize...
-        public void Initilize(
+        #region Initialize...
+        public void Initialize(
             string apiToken)
         {
             Guard.Argument(apiToken, nameof(apiToken)).Against.NullOrWhiteSpace();
@@ -66,7 +66,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
                         .GetTemplateAsync(templateId, cancellationToken)
                         .ConfigureAwait(false);
 
-                    cache.Set(templateId, zenApiTemplate, cacheExiration);
+                    cache.Set(templateId, zenApiTemplate, cacheExpiration);
                 }
                 finally
                 {

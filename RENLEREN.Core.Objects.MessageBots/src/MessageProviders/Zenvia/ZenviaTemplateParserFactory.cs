@@ -47,7 +47,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
                 zenAPITemplateClientFactory,
                 cacheProvider);
 
-            result.Initilize(apiToken);
+            result.Initialize(apiToken);
 
             return result;
         }
