@@ -40,7 +40,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
             Guard.Argument(outbox, nameof(outbox)).Against.Null();
 
             var repo = unitOfWork.MessageBot().MessageRepository;
-            var messages = (await repo.ListAsync(MessageStatusFilter.WaitingSend, outboxId: (string)outbox.Id))
+            var messages = (await repo.ListAsync(MessageStatusFilter.WaitingSend, outboxId: outbox.Id))
                 .Where(msg => msg.SendMode is MessageSendMode.Deferred);
             if (!messages.Any())
                 return;
@@ -56,7 +56,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
             // to.
             var outbox = unitOfWork.GetRepository<IMessageOutboxRepository>().Get(message.OutboxId);
             if (outbox is null)
-                throw MessageOutboxNotFoundException.Create((string)message.OutboxId);
+                throw MessageOutboxNotFoundException.Create(message.OutboxId);
 
             await DispatchMessagesAsync(outbox, new[] { message }, cancellationToken);
         }
@@ -137,7 +137,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
             foreach (var recipient in message.Recipient.Addresses)
                 builder.AddRecipient(recipient.Address, recipient.Alias);
             foreach (var attachment in message.Attachments)
-                builder.AddAttachment(attachment.FileUri, (string)attachment.FileName, attachment.MimeType);
+                builder.AddAttachment(attachment.FileUri, attachment.FileName, attachment.MimeType);
             builder.Settings = message.Settings;
 
             return builder.Build();

@@ -38,7 +38,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
             var description = $"Zenvia/{settings.Channel}: {settings.Sender}";
             var serializedSettings = serializer.Serialize(settings);
 
-            return new MessageInboxOutboxPrototype((string)id, description, serializedSettings);
+            return new MessageInboxOutboxPrototype(id, description, serializedSettings);
         }
 
         private void ValidateSettings(ZenviaProviderSettings settings)

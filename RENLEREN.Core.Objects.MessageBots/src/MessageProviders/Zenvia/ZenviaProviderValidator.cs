@@ -41,20 +41,20 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
             // A null zenAPI throws a NullReferenceException here, because only the context is
             // guarded.
             if (String.IsNullOrWhiteSpace(zenAPI.Channel))
-                context.State.AddError(localization.ChannelMustBeSpecified(), (string)childNavigator.Forward(nameof(ZenviaProvider.Channel)));
+                context.State.AddError(localization.ChannelMustBeSpecified(), childNavigator.Forward(nameof(ZenviaProvider.Channel)));
             // A placeholder is accepted as is, because the channel it names is only known when the
             // bot runs.
             else if (!PlaceHolder.Is(zenAPI.Channel) && !validChannels.Contains(zenAPI.Channel, StringComparer.OrdinalIgnoreCase))
-                context.State.AddError(localization.InvalidChannel(zenAPI.Channel), (string)childNavigator.Forward(nameof(ZenviaProvider.Channel)));
+                context.State.AddError(localization.InvalidChannel(zenAPI.Channel), childNavigator.Forward(nameof(ZenviaProvider.Channel)));
 
             if (String.IsNullOrWhiteSpace(zenAPI.APIToken))
-                context.State.AddError(localization.APITokenMustBeSpecified(), (string)childNavigator.Forward(nameof(ZenviaProvider.APIToken)));
+                context.State.AddError(localization.APITokenMustBeSpecified(), childNavigator.Forward(nameof(ZenviaProvider.APIToken)));
 
             if (String.IsNullOrWhiteSpace(zenAPI.Sender))
-                context.State.AddError(localization.SenderMustBeSpecified(), (string)childNavigator.Forward(nameof(ZenviaProvider.Sender)));
+                context.State.AddError(localization.SenderMustBeSpecified(), childNavigator.Forward(nameof(ZenviaProvider.Sender)));
 
             if (String.IsNullOrWhiteSpace(zenAPI.Recipient))
-                context.State.AddError(localization.RecipientMustBeSpecified(), (string)childNavigator.Forward(nameof(ZenviaProvider.Recipient)));
+                context.State.AddError(localization.RecipientMustBeSpecified(), childNavigator.Forward(nameof(ZenviaProvider.Recipient)));
 
             // The content type is checked only when a channel is set. This still runs for an
             // invalid channel name, which then gets the non-WhatsApp rule.
@@ -74,13 +74,13 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
                         if (message.ContentType != MessageContentType.Template)
                         {
                             context.State.AddWarn(localization.WhatsAppChannelRequiresTemplateMessagesTypes(),
-                                            (string)messageNavigator.Forward(nameof(MessageBotMessage.ContentType)));
+                                            messageNavigator.Forward(nameof(MessageBotMessage.ContentType)));
                         }
                     }
                     else if (message.ContentType == MessageContentType.Template)
                     {
                         context.State.AddError(localization.MessageTypeNotSupportedByChannel(zenAPI.Channel, message.ContentType.ToString()),
-                                        (string)messageNavigator.Forward(nameof(MessageBotMessage.ContentType)));
+                                        messageNavigator.Forward(nameof(MessageBotMessage.ContentType)));
                     }
                 }
             }

@@ -89,7 +89,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.WebHooks
                             var blobReference = this.blobStore.CreateBlobReference(blobInfo.Hash, MimeType.Parse(fileContent.FileMimeType), $"MessageProviderId: {data.Message.Id}, FileName: {fileContent.FileName}");
 
                             attachments.Add(new MessageAttachment(
-                                BlobReferenceResourceName.CreateUri((string)blobReference, fileContent.FileName),
+                                BlobReferenceResourceName.CreateUri(blobReference, fileContent.FileName),
                                 new AttachmentFileName(fileContent.FileName),
                                 blobInfo.MimeType));
 
