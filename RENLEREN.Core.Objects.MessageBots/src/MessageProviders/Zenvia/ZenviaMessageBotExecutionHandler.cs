@@ -269,9 +269,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
             // plain text with a map link.
             if ("WhatsApp".Equals(channel, StringComparison.OrdinalIgnoreCase))
             {
-                var zenApiLocationContent = new ZenAPILocationContent(lat, lng, name, address, null);
-
-                return zenApiLocationContent;
+                return new ZenAPILocationContent(lat, lng, name, address, null);
             }
             else
             {
@@ -282,9 +280,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
                 // culture.
                 content.AppendLine($"https://maps.google.com/?ll={lat.ToString(CultureInfo.InvariantCulture)},{lng.ToString(CultureInfo.InvariantCulture)}");
 
-                var zenApiTextContent = new ZenAPITextContent(content.ToString());
-
-                return zenApiTextContent;
+                return new ZenAPITextContent(content.ToString());
             }
         }
 

@@ -91,8 +91,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
                         }
                         else
                         {
-                            var msgInfo = CreateMessageInfo(message);
-                            result = await client.SendAsync(msgInfo, CancellationToken.None);
+                            result = await client.SendAsync(CreateMessageInfo(message), CancellationToken.None);
                         }
                         message.SetSentStatus(new MessageProviderId(result.Id));
                     }
