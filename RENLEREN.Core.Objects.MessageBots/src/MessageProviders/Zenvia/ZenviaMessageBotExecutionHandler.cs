@@ -196,8 +196,8 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
             // are skipped.
             var contentsAsString = await this.GenerateReadableTextAsync(contents, templateParser, cancellationToken);
 
-            var outbox = new ZenAPIMessagePost(sender, recipient, contents);
-            var outboxContent = this.serializer.Serialize(outbox);
+            var messagePost = new ZenAPIMessagePost(sender, recipient, contents);
+            var messagePostJson = this.serializer.Serialize(messagePost);
 
             // The body holds the serialized gateway post plus the readable copy; the send mode is
             // always deferred.
@@ -207,7 +207,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
                description,
                new MessageBody(
                    MimeType.Parse("application/vnd.renleren.exchanges-zenvia.message+json"),
-                   outboxContent,
+                   messagePostJson,
                    contentsAsString),
                "Zenvia",
                null,
