@@ -206,10 +206,10 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
                new MessageAddressCollection(MessageAddress.Parse(recipient)),
                description,
                new MessageBody(
-                   MimeType.Parse("application/vnd.renleren.exchanges-zenvia.message+json"),
+                   MimeType.Parse(ZenviaProviderConstants.MessageMimeType),
                    messagePostJson,
                    contentsAsString),
-               "Zenvia",
+               ZenviaProviderConstants.ProviderName,
                null,
                MessageChannelConverter.Parse(channel),
                MessageSendMode.Deferred,

@@ -40,7 +40,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
                 recipient,
                 subject,
                 MessageBody.FromText(messageText),
-                "Zenvia",
+                ZenviaProviderConstants.ProviderName,
                 null,
                 MessageChannelConverter.Parse(settings.Channel),
                 deferred ? MessageSendMode.Deferred : MessageSendMode.Immediate,

@@ -35,7 +35,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
 
             foreach (var message in messages)
             {
-                if (!"Zenvia".Equals(message.ProviderType, StringComparison.OrdinalIgnoreCase))
+                if (!ZenviaProviderConstants.ProviderName.Equals(message.ProviderType, StringComparison.OrdinalIgnoreCase))
                     throw new InvalidOperationException($"Unexpected provider type '{message.ProviderType}'.");
 
                 // Cálculo da Thread Identificação

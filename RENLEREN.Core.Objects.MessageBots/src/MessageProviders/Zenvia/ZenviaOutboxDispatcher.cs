@@ -82,7 +82,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
                         ZenviaMessageResult result;
                         // A body that is already a native Zenvia JSON payload is sent as is. Any
                         // other body is built from the message fields.
-                        if ((string)message.Body.MimeType == "application/vnd.renleren.exchanges-zenvia.message+json")
+                        if ((string)message.Body.MimeType == ZenviaProviderConstants.MessageMimeType)
                         {
                             // The cancellation token is not passed on, so a send that has started
                             // is not aborted halfway. Cancellation is checked only between

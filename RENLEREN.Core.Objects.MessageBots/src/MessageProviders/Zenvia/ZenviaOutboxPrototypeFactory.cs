@@ -62,7 +62,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
 
             // The API token is part of the hash, so a different token for the same channel and
             // sender gives a different outbox.
-            var parts = new List<string> { "Zenvia", settings.ApiToken, settings.Channel, settings.Sender };
+            var parts = new List<string> { ZenviaProviderConstants.ProviderName, settings.ApiToken, settings.Channel, settings.Sender };
             var id = string.Join("\t", parts);
             // SHA1 over UTF-8 bytes of "Zenvia\t{token}\t{channel}\t{sender}".
             id = hasher.SHA1(Encoding.UTF8.GetBytes(id));

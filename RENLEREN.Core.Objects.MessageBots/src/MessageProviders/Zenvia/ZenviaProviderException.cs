@@ -12,7 +12,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
         /// The provider name "Zenvia" is passed to the base exception.
         /// </summary>
         internal ZenviaProviderException(string message, Exception inner = null)
-            : base("Zenvia", message, inner)
+            : base(ZenviaProviderConstants.ProviderName, message, inner)
         { }
 
         /// <summary>

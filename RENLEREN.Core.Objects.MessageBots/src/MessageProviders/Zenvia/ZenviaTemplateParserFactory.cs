@@ -30,10 +30,10 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
             Guard.Argument(context, nameof(context))
                 .Against.Null();
 
-            if (!"Zenvia"
+            if (!ZenviaProviderConstants.ProviderName
                 .Equals(context.Provider.Type, StringComparison.OrdinalIgnoreCase))
             {
-                throw UnexpectedMessageProviderException.Create("Zenvia", context.Provider.Type);
+                throw UnexpectedMessageProviderException.Create(ZenviaProviderConstants.ProviderName, context.Provider.Type);
             }
 
             var messageBotProvider = (ZenviaProvider)context.MessageBot.Provider;

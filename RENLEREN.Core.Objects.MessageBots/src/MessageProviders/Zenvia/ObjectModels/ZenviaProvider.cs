@@ -12,7 +12,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.ObjectModels
         ValueObject,
         IMessageProvider
     {
-        public string Type => "Zenvia";
+        public string Type => ZenviaProviderConstants.ProviderName;
 
         public string Channel { get; set; }
 

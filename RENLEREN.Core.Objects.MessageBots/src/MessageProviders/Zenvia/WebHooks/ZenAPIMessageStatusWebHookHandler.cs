@@ -41,7 +41,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.WebHooks
             ZenviaWebHookMessageStatusServiceModelValidator.Validate(data);
 
             var messageRepository = this.unitOfWork.GetRepository<IMessageRepository>();
-            var message = messageRepository.GetByProviderId("Zenvia", new MessageProviderId(data.MessageId));
+            var message = messageRepository.GetByProviderId(ZenviaProviderConstants.ProviderName, new MessageProviderId(data.MessageId));
 
             if (message != null)
             {

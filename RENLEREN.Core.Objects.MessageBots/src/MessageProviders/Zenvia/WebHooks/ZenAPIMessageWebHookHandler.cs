@@ -69,7 +69,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.WebHooks
             var messageProviderId = new MessageProviderId(data.Message.Id);
 
             var messageRepository = this.unitOfWork.GetRepository<IMessageRepository>();
-            var message = messageRepository.GetByProviderId("Zenvia", messageProviderId);
+            var message = messageRepository.GetByProviderId(ZenviaProviderConstants.ProviderName, messageProviderId);
 
             if (message == null)
             {
@@ -146,7 +146,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.WebHooks
                     }
 
                     var messageText = sb.Length > 0 ? StringUtilities.TrimNewLines(sb.ToString().Trim()) : null;
-                    var messageBody = new MessageBody(MimeType.Parse("application/vnd.renleren.exchanges-zenvia.webhooks-message+json"), json, messageText);
+                    var messageBody = new MessageBody(MimeType.Parse(ZenviaProviderConstants.WebHookMessageMimeType), json, messageText);
 
                     message = Message.CreateIN(
                         new MessageAddress(data.Message.From, data.Message.Visitor?.Name),
@@ -156,7 +156,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.WebHooks
                         data.Message.Visitor?.Name ?? data.Message.From,
                         messageBody,
                         data.Message.Timestamp,
-                        "Zenvia",
+                        ZenviaProviderConstants.ProviderName,
                         MessageChannelConverter.Parse(data.Message.Channel),
                         messageProviderId,
                         null,
@@ -166,7 +166,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.WebHooks
                     {
                         message.AddReferencedProviderIds(new MessageProviderId(data.Message.IdRef));
 
-                        var messageRef = messageRepository.GetByProviderId("Zenvia", new MessageProviderId(data.Message.IdRef));
+                        var messageRef = messageRepository.GetByProviderId(ZenviaProviderConstants.ProviderName, new MessageProviderId(data.Message.IdRef));
 
                         if (messageRef != null)
                         {
@@ -188,7 +188,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia.WebHooks
                     }
                     else
                     {
-                        var messageLast = messageRepository.FindLatest(MessageStatusFilter.Sent | MessageStatusFilter.Delivered, "Zenvia", MessageDirection.OUT, message.Recipient.First(), message.Sender);
+                        var messageLast = messageRepository.FindLatest(MessageStatusFilter.Sent | MessageStatusFilter.Delivered, ZenviaProviderConstants.ProviderName, MessageDirection.OUT, message.Recipient.First(), message.Sender);
 
                         if (messageLast != null)
                         {
