@@ -14,7 +14,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders {
 
 		IMessageProviderValidator CreateProviderValidator();
 
-		IMessageProviderTheader CreateThreader();
+		IMessageProviderThreader CreateThreader();
 
 		/// <summary>
 		/// The webhook name selects which handler to build.

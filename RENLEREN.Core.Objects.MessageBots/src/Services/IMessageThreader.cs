@@ -4,7 +4,7 @@ using System.Threading;
 
 namespace RENLEREN.Core.Objects.MessageBots.Services {
 	/// <summary>
-	/// Service-level counterpart of IMessageProviderTheader.
+	/// Service-level counterpart of IMessageProviderThreader.
 	/// </summary>
 	public interface IMessageThreader {
 		void Thread(IEnumerable<Message> messages, CancellationToken cancellationToken);

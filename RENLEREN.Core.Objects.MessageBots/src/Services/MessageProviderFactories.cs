@@ -99,7 +99,7 @@ namespace RENLEREN.Core.Objects.MessageBots.Services
         /// <summary>
         /// Threaders are cached per instance and per provider type, created on first use.
         /// </summary>
-        private readonly IDictionary<string, IMessageProviderTheader> threaders = new Dictionary<string, IMessageProviderTheader>();
+        private readonly IDictionary<string, IMessageProviderThreader> threaders = new Dictionary<string, IMessageProviderThreader>();
 
         public MessageThreader(MessageProviderFactories factories)
         {

@@ -99,7 +99,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
                 );
         }
 
-        public IMessageProviderTheader CreateThreader()
+        public IMessageProviderThreader CreateThreader()
         {
             return new EmailMessageThreader(
                 serviceProvider.GetRequiredService<IObjectsUnitOfWork>(),

@@ -14,7 +14,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Email
     /// Groups email messages into threads keyed by a hash of their root message, creating the
     /// thread on first sight and widening its participants afterwards.
     /// </summary>
-    internal class EmailMessageThreader : IMessageProviderTheader
+    internal class EmailMessageThreader : IMessageProviderThreader
     {
         /// <summary>
         /// Created directly rather than injected, so the thread-missing error text always comes

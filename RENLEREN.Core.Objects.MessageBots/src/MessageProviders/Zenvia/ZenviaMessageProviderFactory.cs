@@ -78,7 +78,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
             throw new NotSupportedException();
         }
 
-        public IMessageProviderTheader CreateThreader()
+        public IMessageProviderThreader CreateThreader()
         {
             return new ZenviaMessageThreader(serviceProvider.GetRequiredService<IObjectsUnitOfWork>(), hasher);
         }

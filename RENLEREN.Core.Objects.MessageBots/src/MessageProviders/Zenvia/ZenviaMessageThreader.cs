@@ -14,7 +14,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders.Zenvia
     /// <summary>
     /// Groups Zenvia messages into threads keyed by a hash of the sender and recipient addresses.
     /// </summary>
-    internal class ZenviaMessageThreader : IMessageProviderTheader
+    internal class ZenviaMessageThreader : IMessageProviderThreader
     {
         private readonly IHashProvider hasher;
         private readonly IObjectsUnitOfWork unitOfWork;

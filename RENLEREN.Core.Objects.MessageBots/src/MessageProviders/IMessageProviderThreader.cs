@@ -5,7 +5,7 @@ namespace RENLEREN.Core.Objects.MessageBots.MessageProviders {
 	/// <summary>
 	/// Groups the given messages into threads in place; nothing is returned.
 	/// </summary>
-	public interface IMessageProviderTheader {
+	public interface IMessageProviderThreader {
 		void Thread(IEnumerable<Message> messages, CancellationToken cancellationToken);
 	}
 
