@@ -25,14 +25,14 @@ namespace RENLEREN.Core.Objects.MessageBots.Infrastructure.Repositories
         }
 
 
-        public string Normalize(MessageAddressCollection addressses)
+        public string Normalize(MessageAddressCollection addresses)
         {
-            if (addressses == null)
+            if (addresses == null)
             {
-                throw new ArgumentNullException(nameof(addressses));
+                throw new ArgumentNullException(nameof(addresses));
             }
 
-            return string.Join("; ", addressses.Addresses.Select(a => Normalize(a)));
+            return string.Join("; ", addresses.Addresses.Select(a => Normalize(a)));
         }
 
     }
